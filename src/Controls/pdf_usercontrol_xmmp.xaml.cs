@@ -1,7 +1,6 @@
 using WelneNia.Properties;
 using System.Windows.Controls;
 using System.Net.NetworkInformation;
-using WelneNia.Helpers;
 using System.Windows;
 using Microsoft.Win32;
 
