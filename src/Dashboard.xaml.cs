@@ -3,11 +3,8 @@ using Amazon.CognitoIdentity;
 using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.S3.Transfer;
-using M3U8Parser;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using SharpGrabber;
-using SharpGrabber.YouTube;
 using System;
 using System.Collections;
 using System.Data.SQLite;
@@ -20,9 +17,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WelneNia.Controls;
-using WelneNia.Database;
 using WelneNia.Models;
-using WelneNia.Pages.Resources_Groups;
 using WelneNia.Properties;
 using YoutubeExplode;
 
@@ -248,7 +243,7 @@ namespace WelneNia
                             filePath = openFileDialog.FileName;
                             LoadingBackgroundWorker backgroundWorker = new LoadingBackgroundWorker(filePath, this);
                             backgroundWorker.Owner = this;
-                            backgroundWorker.DoWork += Upload_Answer_From_Local_DoWork;
+                            backgroundWorker.DoWork += Upload_Answer_From_Local_Folder_DoWork;
                             backgroundWorker.RunWorkerComplete += Upload_Answer_From_Local_RunWorkerComplete;
                             backgroundWorker.ShowDialog();
                         }
@@ -544,6 +539,7 @@ namespace WelneNia
 
             if (Current_Selected_Resource.file_type == "st")
             {
+                TestId = Current_Selected_Resource.id;
                 if (epoch > long.Parse(Current_Selected_Resource.start_date) * 1000)
                 {
                     test_Series_Controls = new Subjective_Test_Series_Controls(
@@ -903,8 +899,8 @@ namespace WelneNia
                     else
                     {
                         MessageBox.Show(Current_Shop_Resource.with_validity_message, "");
+                        return;
                     }
-                    return;
                 }
             }
 

@@ -796,6 +796,7 @@ namespace WelneNia
         private void Open_PDF_Viewer_From_My_Library()
         {
             Recent_Resource_Name = Current_Selected_Stream.title;
+            chat_Save_PDF = false;
             // file_url arrives URL-encoded and is decoded before use. If it decodes to empty or
             // whitespace, a message is shown and nothing downloads.
             PDF_Downloading_Link = HttpUtility.UrlDecode(Current_Selected_Stream.file_url);
@@ -824,6 +825,7 @@ namespace WelneNia
         private void Open_PDF_Viewer_From_My_Folder()
         {
             Recent_Resource_Name = Current_Selected_folder.title;
+            chat_Save_PDF = false;
             PDF_Downloading_Link = HttpUtility.UrlDecode(Current_Selected_folder.file_url);
 
             if (string.IsNullOrWhiteSpace(PDF_Downloading_Link))

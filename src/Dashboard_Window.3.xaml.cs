@@ -4,14 +4,11 @@ using System.Windows;
 using WelneNia.Controls;
 using WelneNia.Models;
 using WelneNia.Partial_View;
-using WelneNia.Utilities;
 using WelneNia.Properties;
 using System.Linq;
 using System.Windows.Controls;
-using Windows.System;
 using System.Windows.Interop;
 using Newtonsoft.Json;
-using WelneNia.Models.Objects;
 using System.ComponentModel;
 using System.Web;
 using System.Collections;
@@ -335,7 +332,7 @@ namespace WelneNia
                 var Video_Player = new Video_Player(Selectedi_Video.title, Current_Playing_Video_URL, User_Profile_Details.mobile, this,
                     Selectedi_Video.is_live == "1", User_Profile_Details.mobile, User_Profile_Details.name, User_Profile_Details.id,
                     Selectedi_Video.chat_node, Selectedi_Video.id, Course_Details.course_detail.id, Selectedi_Video.is_chat_locked == "1",
-                    Selectedi_Video.is_drm, Selectedi_Video.vdc_id, Selectedi_Video.extra_params.vod_chat, Selectedi_Video, Bottom_menu, tile_id: Selectedi_Video.payload.tile_id)
+                    Selectedi_Video.is_drm, Selectedi_Video.vdc_id, Selectedi_Video.extra_params.vod_chat, Selectedi_Video, Bottom_menu, null, Selectedi_Video.payload.tile_id)
                 {
                     Owner = this,
                     Topmost = true
@@ -353,6 +350,7 @@ namespace WelneNia
                     Video_Player.Chat_Area.Visibility = Visibility.Collapsed;
                     Video_Player.Grid_Column_Chat_Area.Width = new GridLength(0);
                     Video_Player.Chat_Main_Areas.Visibility = Visibility.Collapsed;
+                    Video_Player.Chat_Main_Area.Visibility = Visibility.Collapsed;
                 }
                 Video_Player.ShowDialog();
 
@@ -515,6 +513,7 @@ namespace WelneNia
                     Video_Player.Chat_Area.Visibility = Visibility.Collapsed;
                     Video_Player.Grid_Column_Chat_Area.Width = new GridLength(0);
                     Video_Player.Chat_Main_Areas.Visibility = Visibility.Collapsed;
+                    Video_Player.Chat_Main_Area.Visibility = Visibility.Collapsed;
                 }
                 Video_Player.ShowDialog();
 

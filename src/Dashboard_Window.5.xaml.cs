@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using Newtonsoft.Json;
 using WpfAnimatedGif;
 using WelneNia.Models;
-using static WelneNia.Global_Variables;
 using Forms = System.Windows.Forms;
 using System.Net.NetworkInformation;
 using System.Collections.Concurrent;
@@ -311,10 +310,6 @@ namespace WelneNia
                 {
                     book_displayer.Course_OverView = Course_Overview_Data;
                 }                
-                else
-                {
-                    Display_Layer_User_Control(Course_Master_Data.list);
-                }
                 // The first load of a new view records its tile, calling place and heading, then
                 // clears Is_New_Window. Later pages then go through the else branch.
                 if (!Is_Loading_More_Data && Is_New_Window)

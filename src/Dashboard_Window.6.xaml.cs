@@ -8,8 +8,6 @@ using Microsoft.Win32;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using SharpGrabber;
-using SharpGrabber.YouTube;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -588,7 +586,7 @@ namespace WelneNia
                 var selectedRes = Current_Live_Test;
                 // The server call runs off the UI thread. Its message box and flag updates are
                 // marshalled back through the dispatcher.
-                var res = API_Manager.Subjective_test_api(selectedRes.id, newUrl, TestId, User_Profile_Details.id);
+                var res = API_Manager.Subjective_test_api(selectedRes.course_id, newUrl, TestId, User_Profile_Details.id);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (res.status)
@@ -686,7 +684,7 @@ namespace WelneNia
             // has already started.
             if (Create_Test_Viewer.Refresh_Needed)
             {
-                Current_Selected_Resource.state = "1";
+                Current_Live_Test.state = "1";
             }
         }
 

@@ -1,8 +1,6 @@
 #pragma warning disable CS0162, CS4014
 
 using Emoji.Wpf;
-using M2Mqtt;
-using M2Mqtt.Messages;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -19,14 +17,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WelneNia.BoxAPI;
-using WelneNia.Enum;
-using WelneNia.Model;
 using WelneNia.Models;
-using WelneNia.Native_Dialog;
 using WelneNia.Partial_View;
-using static IXRARIA.Native_Dialog.Native_Dialogs;
-using static WelneNia.Enum.T_Shirts.Enum_Profile;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
 using Cursors = System.Windows.Input.Cursors;
@@ -387,6 +379,7 @@ namespace WelneNia
                         Video_Player.Chat_Area.Visibility = Visibility.Collapsed;
                         Video_Player.Grid_Column_Chat_Area.Width = new GridLength(0);
                         Video_Player.Chat_Main_Areas.Visibility = Visibility.Collapsed;
+                        Video_Player.Chat_Main_Area.Visibility = Visibility.Collapsed;
                     }
                     Video_Player.ShowDialog();
                     Current_Open_Window = null;

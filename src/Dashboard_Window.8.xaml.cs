@@ -9,22 +9,13 @@ using System.Windows.Input;
 using WelneNia.Models;
 using System.Collections;
 using Newtonsoft.Json;
-using Firebase.Auth;
 using System.Web;
-using Windows.UI.Notifications;
-using Windows.Data.Xml.Dom;
-using SharpGrabber.YouTube;
-using SharpGrabber;
-using BoxedAppSDK;
 using WelneNia.Partial_View;
 using System.Windows.Documents;
 using RestSharp;
 using System.ComponentModel;
-using Windows.UI.Popups;
-using Windows.Foundation;
 using System.Timers;
 using Microsoft.Web.WebView2.Core;
-using WelneNia.Partial_View.PDF;
 using Microsoft.Web.WebView2;
 using Control = System.Windows.Controls.Control;
 using WelneNia.Controls;
@@ -410,9 +401,8 @@ namespace WelneNia
                     Shop_Course_Query_Params.Add("email", User_Profile_Details.email);
                     Shop_Course_Query_Params.Add("mobile", User_Profile_Details.mobile);
                     Shop_Course_Query_Params.Add("version", App.Version);
-                    // Only app ids 38 and 74 send device_type and use the buy_now route. That
-                    // route takes its course id from book_Displayer's course details, not from the
-                    // clicked item.
+                    // Only app ids 38 and 74 send device_type and use the buy_now route, which
+                    // carries the clicked course's id in its path.
                     if (App.clientdetails.appid == "38" || App.clientdetails.appid == "74")
                     {
                         Shop_Course_Query_Params.Add("device_type", "2");
@@ -429,7 +419,7 @@ namespace WelneNia
                     string Encrypted_Query_Data = Crypto.AES_ENCRYPT_FOR_PAYMENT(Decrypted_Data);
                     if (App.clientdetails.appid == "38" || App.clientdetails.appid == "74")
                     {
-                        Final_URL = API_Manager.BASE_WEB_URL.Replace("data_model/", "") + "website/buy_now/window_buy_course/" + book_Displayer.Course_Details.course_detail.id + "/?data=" + Encrypted_Query_Data;
+                        Final_URL = API_Manager.BASE_WEB_URL.Replace("data_model/", "") + "website/buy_now/window_buy_course/" + Recent_Book.id + "/?data=" + Encrypted_Query_Data;
                     }
                     else
                     {

@@ -125,6 +125,7 @@ namespace WelneNia
                 Topmost = false;
                 eligible_courses_window.Owner = this;
                 eligible_courses_window.ShowDialog();
+                Topmost = true;
 
 
             }
@@ -160,7 +161,7 @@ namespace WelneNia
 
             if (App.clientdetails.appid == "38" || App.clientdetails.appid == "74")
             {
-                url = API_Manager.BASE_WEB_URL.Replace("data_model/", "") + "website/buy_now/window_buy_course/" + book_Displayer.Course_Details.course_detail.id + "/?data=" + encrypted_data;
+                url = API_Manager.BASE_WEB_URL.Replace("data_model/", "") + "website/buy_now/window_buy_course/" + course_data.id + "/?data=" + encrypted_data;
             }
             else
             {
@@ -176,7 +177,7 @@ namespace WelneNia
             // nothing on the dashboard changes.
             if (payment_Windo.Need_Reset_Data)
             {
-                Payment_Success payment_Window = new Payment_Success((sender as Book_Details_Viewer).Course_Details.course_detail.title);
+                Payment_Success payment_Window = new Payment_Success(course_data.title);
                 payment_Window.Go_To_My_Library += Payment_Success_Go_To_My_Library;
                 payment_Window.Topmost = true;
                 Topmost = false;
@@ -184,13 +185,13 @@ namespace WelneNia
                 payment_Window.ShowDialog();
                 Topmost = true;
                 // Only an explicit false pops the current display window and reapplies the shop
-                // filters. True or null goes to the purchase-finished loading.
+                // filters. True or null reloads My Library with the new course.
                 if (payment_Window.DialogResult == false)
                 {
                     Display_Windows.Pop();
                     Shop_Filters_Apply_Filter_Clicked(null, null);
                 }
-                else Purchasing_Or_Adding_Course_Finished_UI_Loading(sender as Book_Details_Viewer);
+                else Grid_My_Library_MouseDown(My_Library, null);
 
             }
 

@@ -7,11 +7,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using LibVLCSharp.Shared;
 using LibVLCSharp.WPF;
-using M2MqttDemo;
 using WelneNia.Controls;
 using WelneNia.Models;
 using WelneNia.Partial_View;
-using WelneNia.Windows;
 using O = WelneNia;
 using T = System.Windows.Controls.TextBlock;
 
@@ -756,7 +754,7 @@ namespace WelneNia
                 // calls either replace its books when a refresh is pending or add to them.
                 if (book_List_Viewer == null)
                 {
-                    book_List_Viewer = new Book_Package_List_Viewer(Book_List);
+                    book_List_Viewer = new Book_Package_List_Viewer(Book_List, false, false);
                     book_List_Viewer.Book_Click += Book_List_Viewer_Book_Click;
                     book_List_Viewer.Load_More_Data += Book_List_Viewer_Load_More_Data;
                     book_List_Viewer.Remove_Course_From_Library += Book_List_Viewer_Remove_Course_From_Library;
