@@ -19,7 +19,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WelneNia.Chat_folder;
 using WelneNia.Models;
-using WelneNia.Notification_Icon;
 using Microsoft.Win32;
 using System.Management;
 using System.Net.Http;
@@ -434,6 +433,11 @@ namespace WelneNia.Controls
                     };
 
                     Message_List.Add(message_todisplay_in_stack_panel);
+                    lock (Live_LOCK)
+                    {
+                        LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
+                        LiveMessageSettingTimer.Start();
+                    }
                     Increase_Chat_Unread_Count();
                 }
 
@@ -1215,6 +1219,8 @@ namespace WelneNia.Controls
             this.attached_menu_control = (Attached_Menu)ct.FindName("Attached_Menu", this.Attached_Context_Menu);
 
             attached_menu_control.Visibility = Visibility.Visible;
+            attached_menu_control.Image_upload_Click -= Attached_menu_control_Image_upload_Click;
+            attached_menu_control.Pdf_upload_Click -= Attached_menu_control_Pdf_upload_Click;
             attached_menu_control.Image_upload_Click += Attached_menu_control_Image_upload_Click;
             attached_menu_control.Pdf_upload_Click += Attached_menu_control_Pdf_upload_Click;
         }
