@@ -1120,7 +1120,7 @@ namespace WelneNia.Controls
 
         private void Increase_Chat_Unread_Count()
         {
-            if (Chat_Holder_Scroll.Visibility != Visibility.Visible)
+            if (base.Dispatcher.Invoke(() => Chat_Holder_Scroll.Visibility) != Visibility.Visible)
             {
                 base.Dispatcher.Invoke(() =>
                 {
@@ -1142,7 +1142,7 @@ namespace WelneNia.Controls
 
         private void Increase_Poll_Unread_Count()
         {
-            if (Poll_Holder_Scroll.Visibility != Visibility.Visible)
+            if (base.Dispatcher.Invoke(() => Poll_Holder_Scroll.Visibility) != Visibility.Visible)
             {
                 base.Dispatcher.Invoke(() =>
                 {
@@ -1162,7 +1162,7 @@ namespace WelneNia.Controls
         }
         private void Increase_Upvotes_Unread_Count()
         {
-            if (Qns_Holder_Scroll.Visibility != Visibility.Visible)
+            if (base.Dispatcher.Invoke(() => Qns_Holder_Scroll.Visibility) != Visibility.Visible)
             {
                 base.Dispatcher.Invoke(() =>
                 {
@@ -2241,7 +2241,6 @@ namespace WelneNia.Controls
                                                 messageDisplayer1.HorizontalAlignment = message.Self_Message ? HorizontalAlignment.Right : HorizontalAlignment.Left;
                                                 messageDisplayer1.Margin = new Thickness(10, 0, 10, 0);
                                                 messageDisplayer1.PinClick += Message_PinClick;
-                                                messageDisplayer1.openpdffile += openpdf_file;
 
                                                 Grid grid1 = new Grid();
                                                 grid1.Margin = new Thickness(0, 5, 0, 5);
@@ -2571,7 +2570,7 @@ namespace WelneNia.Controls
                         }
                     });
                 }
-                if (Is_Live_Video)
+                if (Is_Live_Video && Client1 != null)
                 {
                     if (public_chat)
                     {
