@@ -1,0 +1,25 @@
+using System.Windows;
+
+namespace WelneNia
+{
+    /// <summary>
+    /// Shows HTML notes (the text of a downloaded notes file) in a WebView2.
+    /// </summary>
+    public partial class Html_Notes_Viewer : Window
+    {
+        private readonly string Html_Text;
+
+        public Html_Notes_Viewer(string title, string html_text)
+        {
+            InitializeComponent();
+            Title = title;
+            Html_Text = html_text;
+        }
+
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            await Web_View.EnsureCoreWebView2Async();
+            Web_View.NavigateToString(Html_Text);
+        }
+    }
+}
