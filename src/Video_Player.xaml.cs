@@ -114,7 +114,7 @@ namespace WelneNia
 
         private bool Is_Live_Video;
 
-        public bool Is_Unlimited { get; private set; }
+        public bool Is_Unlimited { get { return unlimitedVideo; } }
 
         private string Is_vod_chat;
 
@@ -164,6 +164,7 @@ namespace WelneNia
 
 
             owner = Parent_Window;
+            owner.Video_Player_Error = "";
             this.Is_Live_Video = Is_Live_Video;
             this.Title.Text = Title;
             tile_id = tile_ID;
@@ -292,6 +293,7 @@ namespace WelneNia
 
 
             owner = Parent_Window;
+            owner.Video_Player_Error = "";
             this.Is_Live_Video = Is_Live_Video;
             this.Title.Text = Title;
             tile_id = tile_ID;
@@ -1237,8 +1239,7 @@ namespace WelneNia
         {
             _Pause.Visibility = Visibility.Visible;
             _Play.Visibility = Visibility.Collapsed;
-            Drawers.Text = Is_vod_chat == "1" ? "Vod Chat" : "Bookmark";
-            Drawers.Text = Is_Live_Video ? "Chat" : "Bookmark";
+            Drawer.Text = Is_Live_Video ? "Chat" : Is_vod_chat == "1" ? "Vod Chat" : "Bookmark";
 
             bool Is_Chat_Enabled = false;
             if (Is_Live_Video || Is_vod_chat == "1")
@@ -1247,6 +1248,7 @@ namespace WelneNia
             }
 
             // Chat is enabled for live video or when Is_vod_chat is "1".
+            chat_Control?.Dispose_Objects();
             chat_Control = new Chat_Control(User_Name, User_Mobile, User_ID, Chat_Node, int.Parse(Res_ID), Course_Id, Is_Locked, Is_Chat_Enabled, Is_vod_chat, Bottom_menu);
             Chat_Area.Child = chat_Control;
             chat_Control.Seek_To_Time += chat_Control_Seek_To_Time;
@@ -1259,10 +1261,15 @@ namespace WelneNia
 
             VideoView.MediaPlayer = _mediaPlayer;
             VideoView.MediaPlayer.Fullscreen = true;
+            VideoView.MediaPlayer.Paused -= MediaPlayer_Paused;
             VideoView.MediaPlayer.Paused += MediaPlayer_Paused;
+            VideoView.MediaPlayer.Playing -= MediaPlayer_Playing;
             VideoView.MediaPlayer.Playing += MediaPlayer_Playing;
+            VideoView.MediaPlayer.PositionChanged -= MediaPlayer_PositionChanged;
             VideoView.MediaPlayer.PositionChanged += MediaPlayer_PositionChanged;
+            VideoView.MediaPlayer.EndReached -= MediaPlayer_EndReached;
             VideoView.MediaPlayer.EndReached += MediaPlayer_EndReached;
+            VideoView.MediaPlayer.Buffering -= MediaPlayer_Buffering;
             VideoView.MediaPlayer.Buffering += MediaPlayer_Buffering;
             Audio_Player.MediaPlayer = _audiomediaPlayer;
         }
@@ -1914,7 +1921,7 @@ namespace WelneNia
         /// <summary>
         /// Stops the timers and, for DRM, blanks the page. Limited videos then report the remaining
         /// validity, start time, total length and counted seconds before closing. Window_Closed
-        /// calls this too, so every close path reports.
+        /// calls this too; the remaining time is reported once.
         /// </summary>
         private void Close_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -1942,8 +1949,9 @@ namespace WelneNia
 
             try
             {
-                 if (unlimitedVideo == false)
+                 if (unlimitedVideo == false && Remaining_Time_Reported == false)
                 {
+                    Remaining_Time_Reported = true;
                     API_Manager.Update_remainingtime(Course_Id, currentmillis.ToString(), remainingtime.ToString(), videoStartTime, tile_id, videoToaltime.ToString(), "7", User_ID, Res_ID, videoPlayseconds.ToString());
                     Close();
                 }
@@ -1961,6 +1969,7 @@ namespace WelneNia
         }
     
         public double remainingtime;
+        private bool Remaining_Time_Reported;
 
         /// <summary>
         /// In DRM mode, the poll timer runs only while playing, so validity is not spent while
@@ -2398,7 +2407,7 @@ namespace WelneNia
         }
 
         /// <summary>
-        /// A 0..1 fraction, clamped. It moves both players and both bars, then marks the audio
+        /// A 0..1 fraction, clamped. It moves both players and the VLC bar, then marks the audio
         /// unsynced so it gets realigned.
         /// </summary>
         public float Current_Position
@@ -2416,7 +2425,6 @@ namespace WelneNia
                     Audio_Player.MediaPlayer.Position = temp;
                 }
                 if (value > 0 || value < 1) Navigation_Bar.Value = temp;
-                Navigation_Bars.Value = temp;
                 Synced = false;
             }
         }
@@ -2665,7 +2673,7 @@ namespace WelneNia
                     // Position 1 is the end of the seekable range. The stream is then reloaded at
                     // the current menu quality.
                     Current_Position = 1;
-                    using (Media Current_Playing_Video_Media = new Media(_libVLC, new Uri(Video_Playlist.Where(x => x.quality_name.Contains(quality_details.quality_name)).FirstOrDefault().video_link)))
+                    using (Media Current_Playing_Video_Media = new Media(_libVLC, new Uri(Video_Playlist.Where(x => x.quality_name.Contains(selected_quality)).FirstOrDefault().video_link)))
                     {
                         VideoView.MediaPlayer.Play(Current_Playing_Video_Media);
                         VideoView.MediaPlayer.Volume = Volume == 0 ? 100 : Volume;
