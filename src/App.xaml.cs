@@ -41,6 +41,8 @@ namespace WelneNia
             string Data_Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CacheData");
             Directory.CreateDirectory(Data_Folder);
             clientdetails = JsonConvert.DeserializeObject<Client_details>(File.ReadAllText(Path.Combine(App_Folder, "client_details.json")));
+            // The S3 client reads its endpoint from the environment: uploads go to the server in use.
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", clientdetails.S3_Endpoint_URL);
             Cache_Management = new Cache_Management(Data_Folder);
             localDatabase = new LocalDatabase(Path.Combine(Data_Folder, "local.db"));
             Offline_File_Downloader = new Data_not_found();

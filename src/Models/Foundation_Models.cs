@@ -28,6 +28,7 @@ namespace WelneNia.Models
         public string contact_address { get; set; }
         public string Companyname { get; set; }
         public string S3_Region_Name { get; set; }
+        public string S3_Endpoint_URL { get; set; }
         [JsonIgnore]
         public RegionEndpoint S3_Region
         {
