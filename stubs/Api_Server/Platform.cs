@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Api_Server
 {
-    public class Platform
+    public partial class Platform
     {
         private static readonly Dictionary<string, string> Tile_Files = new Dictionary<string, string>
         {
@@ -167,8 +167,8 @@ namespace Api_Server
                 case "video_data":
                     return Video_Data(Find(Arg("video_id")));
                 case "leaderboard":
-                    string poll_id = Arg("poll_id").Split('_')[0];
-                    return Ok(new JArray(Db["leaderboard"].Where(l => (string)l["poll_id"] == poll_id).OrderBy(l => (int)l["rank"])));
+                    var poll = Poll(Arg("poll_id").Split('_')[0]);
+                    return poll != null ? Ok(Leaderboard(poll)) : Reply(false, "Poll not found.");
                 case "bookmark_save":
                     var bookmark = new JObject { ["id"] = (Next_Id++).ToString(), ["video_id"] = Arg("video_id"), ["time"] = Arg("time"), ["info"] = Arg("info") };
                     Bookmarks.Add(bookmark);
@@ -283,7 +283,8 @@ namespace Api_Server
             JArray For_Video(IEnumerable<JToken> list) => new JArray(list.Where(x => (string)x["video_id"] == id));
             return Ok(new JObject
             {
-                ["poll"] = For_Video(Db["polls"]), ["pdf"] = For_Video(Db["video_pdfs"]), ["index"] = For_Video(Db["video_index"]), ["bookmark"] = For_Video(Bookmarks),
+                ["poll"] = For_Video(Db["polls"].Select(x => Poll_View(x, (string)Db["user"]["id"]))),
+                ["pdf"] = For_Video(Db["video_pdfs"]), ["index"] = For_Video(Db["video_index"]), ["bookmark"] = For_Video(Bookmarks),
                 ["live_chat"] = new JObject
                 {
                     ["is_firebase"] = (string)video["chat"] == "mqtt" ? "0" : "1", ["listenUrl"] = "127.0.0.1:" + Mqtt_Port, ["chat_node"] = chat_node,

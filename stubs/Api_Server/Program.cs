@@ -1,7 +1,8 @@
 // Stand-in for the learning platform's server that the WelneNia client talks to (not the real platform).
 // Run: dotnet run --project stubs/Api_Server -- [--port 5080] [--mqtt-port 1883] [--cdn-port 5443] [--data FILE]
-//   --port       HTTP port on 127.0.0.1: REST API (POST /api/{name}), web pages (/web/..., /website/...),
-//                S3 (/s3/{bucket}/{key}), Firebase REST (/firebase/{path}.json), files (/static/{file}). Default 5080.
+//   --port       HTTP port on 127.0.0.1: REST API (POST /api/{name}), poll/doubt socket API (POST /socket/...),
+//                web pages (/web/..., /website/...), S3 (/s3/{bucket}/{key}), Firebase REST (/firebase/{path}.json),
+//                files (/static/{file}). Default 5080.
 //   --mqtt-port  MQTT broker port for live chat. Default 1883.
 //   --cdn-port   HTTPS port of the CloudFront stand-in, GET /{key}. Default 5443. Its self-signed certificate is
 //                made on first start and kept beside the program as cloudfront.pfx (and cloudfront.cer to trust).
@@ -40,16 +41,22 @@ namespace Api_Server
             app.MapPost("/api/{name}", async (string name, HttpContext http) =>
             {
                 string body = await new StreamReader(http.Request.Body).ReadToEndAsync();
-                var reply = platform.Call(name, http.Request.Headers["jwt"], string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body));
-                return Results.Content(reply.ToString().Replace("{host}", $"{http.Request.Scheme}://{http.Request.Host}"), "application/json");
+                return Json(http, platform.Call(name, http.Request.Headers["jwt"], string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body)));
             });
             app.Map_Web_Pages(platform);
             app.Map_Object_Store(cdn_port);
             app.Map_Firebase();
+            app.Map_Poll_Socket(platform);
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "static")), RequestPath = "/static" });
             await Mqtt_Broker.Start_Mqtt_Broker(mqtt_port);
             await app.StartAsync();
             return app;
+        }
+
+        /// <summary>The reply as JSON, with "{host}" made this server's own address.</summary>
+        public static IResult Json(HttpContext http, JToken reply)
+        {
+            return Results.Content(reply.ToString().Replace("{host}", $"{http.Request.Scheme}://{http.Request.Host}"), "application/json");
         }
 
         private static X509Certificate2 Cdn_Certificate(string path)

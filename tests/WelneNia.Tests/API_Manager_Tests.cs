@@ -168,6 +168,35 @@ namespace WelneNia.Tests
         }
 
         [Fact]
+        public async Task Poll_Answer_Ranks_On_Leaderboard_And_Doubt_Upvotes_Toggle()
+        {
+            var own = await Api_Server_Fixture.Start();
+            try
+            {
+                Use_Server(own.Url, "local-token");
+                string socket = Data<Get_Video_Data>(API_Manager.Get_Poll(7001)).live_chat.pollSocketUrl;
+                async Task<T> Post<T>(string call, object body)
+                {
+                    var reply = await Web.PostAsync(socket + call, new StringContent(JsonConvert.SerializeObject(body), System.Text.Encoding.UTF8, "application/json"));
+                    return JsonConvert.DeserializeObject<T>(await reply.Content.ReadAsStringAsync());
+                }
+                object Poll(string type) => new { type, poll_id = "701", video_id = "7001", user_id = "101", name = "Asha Local", attempted = "2", timeleft = "45" };
+                await Post<object>("/managePoll", Poll("UPDATE_POLL"));
+                var board = await Post<Models.websocket_Poll_Model.websocket_Poll_Data_Leader>("/managePoll", Poll("GET_LEADERBOARD"));
+                Assert.Equal(new[] { "201", "101", "202", "204", "203" }, board.data.Select(l => l.user_id));
+                Assert.Equal("2", (await Post<Models.websocket_Poll_Model.websocket_Poll_Data>("/managePoll", Poll("GET_POLL"))).data.message.my_answer);
+                await Post<UpvotesPositiveResponseFromServer>("/manageDoubt/upVotes", new { user_id = "101", video_id = "7001", upvoted_key = "d1,d3" });
+                Assert.NotNull((await Post<UpvotesPositiveResponseFromServer>("/manageDoubt/upVotes", new { user_id = "101", video_id = "7001", upvoted_key = "d3" })).message);
+                var doubts = await Post<websocket_Qns_Upvotes_Data>("/manageDoubt/getDoubts", new { user_id = "101", video_id = "7001" });
+                Assert.Equal(new[] { "2:0", "1:0", "1:1" }, doubts.data.Select(d => d.upvotes + ":" + d.is_upVoted));
+            }
+            finally
+            {
+                await own.App.StopAsync();
+            }
+        }
+
+        [Fact]
         public async Task Video_Link_Drm_Token_And_Remaining_Time()
         {
             Assert.EndsWith("/static/sample.mp4", Data<Resource_Meta_Info>(API_Manager.Get_Resource_Meta_Info("5002", "1", "15", "video")).link);
