@@ -37,6 +37,9 @@ namespace WelneNia.Chat_displayers_xmpp
             No_Correct_Answer = no_correct_answer;
             Leaderboard_Key = firebase_key + "_" + video_id;
             Show_State();
+            Take_Button.Click += (s, e) => Take_Poll_Click?.Invoke(this, e);
+            Result_Button.Click += (s, e) => Show_Result_Click?.Invoke(this, e);
+            Leaderboard_Button.Click += (s, e) => LeaderBoardClick?.Invoke(Leaderboard_Key, e);
             Timer.Tick += Timer_Tick;
             if (Expire_Time > 0)
             {
@@ -78,21 +81,6 @@ namespace WelneNia.Chat_displayers_xmpp
                 Timer.Stop();
                 Poll_Time_Expired?.Invoke(this, e);
             }
-        }
-
-        private void Take_Button_Click(object sender, RoutedEventArgs e)
-        {
-            Take_Poll_Click?.Invoke(this, e);
-        }
-
-        private void Result_Button_Click(object sender, RoutedEventArgs e)
-        {
-            Show_Result_Click?.Invoke(this, e);
-        }
-
-        private void Leaderboard_Button_Click(object sender, RoutedEventArgs e)
-        {
-            LeaderBoardClick?.Invoke(Leaderboard_Key, e);
         }
     }
 }
