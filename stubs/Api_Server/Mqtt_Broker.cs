@@ -1,7 +1,9 @@
 // Stands in for the live-chat MQTT broker: a plain MQTTnet broker on 127.0.0.1 that relays each message to the clients
-// subscribed to its topic and accepts any client id and credentials.
+// subscribed to its topic and accepts any client id and credentials. What a viewer sends to "{chat_node}_chat" is handed
+// on to the room's own topic "{chat_node}", where every viewer listens.
 using System.Net;
 using System.Threading.Tasks;
+using MQTTnet;
 using MQTTnet.Server;
 
 public static class Mqtt_Broker
@@ -17,7 +19,18 @@ public static class Mqtt_Broker
             .WithDefaultEndpointBoundIPV6Address(IPAddress.None)
             .WithDefaultEndpointPort(port)
             .Build();
-        Server = new MqttServerFactory().CreateMqttServer(options);
-        return Server.StartAsync();
+        var server = new MqttServerFactory().CreateMqttServer(options);
+        Server = server;
+        server.InterceptingPublishAsync += e =>
+        {
+            string topic = e.ApplicationMessage.Topic;
+            if (topic.EndsWith("_chat"))
+            {
+                var message = new MqttApplicationMessageBuilder().WithTopic(topic.Substring(0, topic.Length - "_chat".Length)).WithPayload(e.ApplicationMessage.Payload).Build();
+                return server.InjectApplicationMessage(new InjectedMqttApplicationMessage(message) { SenderClientId = "broker" });
+            }
+            return Task.CompletedTask;
+        };
+        return server.StartAsync();
     }
 }

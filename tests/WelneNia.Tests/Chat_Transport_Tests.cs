@@ -62,7 +62,7 @@ namespace WelneNia.Tests
         }
 
         [Fact]
-        public async Task Mqtt_Publish_Reaches_A_Client_That_Subscribed_Before_Connecting()
+        public async Task Mqtt_Chat_Message_Reaches_The_Room_Topic_Subscribed_Before_Connecting()
         {
             string broker = "127.0.0.1:" + Api_Server_Fixture.Free_Port();
             await Mqtt_Broker.Start_Mqtt_Broker(int.Parse(broker.Split(':')[1]));
@@ -70,14 +70,14 @@ namespace WelneNia.Tests
             var receiver = new MqttClient(broker);
             var received = new TaskCompletionSource<string>();
             receiver.MqttMsgPublishReceived += (s, e) => received.TrySetResult(e.Topic + " " + Encoding.UTF8.GetString(e.Message));
-            receiver.Subscribe(new[] { "room_chat" }, new[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
+            receiver.Subscribe(new[] { "room" }, new[] { MqttMsgBase.QOS_LEVEL_EXACTLY_ONCE });
 
             Assert.Equal(0, receiver.Connect("2", "Student", "cst"));
             Assert.Equal(0, sender.Connect("1", "Teacher", "cst"));
             sender.Publish("room_chat", Encoding.UTF8.GetBytes("{\"type\":\"text\"}"));
 
             Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(5000)));
-            Assert.Equal("room_chat {\"type\":\"text\"}", await received.Task);
+            Assert.Equal("room {\"type\":\"text\"}", await received.Task);
         }
     }
 }
