@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace WelneNia
@@ -20,6 +21,11 @@ namespace WelneNia
         {
             await Web_View.EnsureCoreWebView2Async();
             Web_View.NavigateToString(Html_Text);
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            Web_View.Dispose();
         }
     }
 }

@@ -8,7 +8,8 @@ namespace WelneNia
     /// Shows one of the platform's web pages in a window's WebView2. The page reports back with
     /// window.chrome.webview.postMessage("signal"), a plain string: "close" closes the window;
     /// any other signal goes to the window, which answers whether to close too. The signals are
-    /// "test_submitted" (Create_Test_Window) and "payment_success" (Payment_Window).
+    /// "test_submitted" (Create_Test_Window) and "payment_success" (Payment_Window). The page
+    /// stops when the window closes.
     /// </summary>
     internal static class Web_Page_Host
     {
@@ -32,6 +33,7 @@ namespace WelneNia
                     window.Dispatcher.BeginInvoke(new Action(window.Close));
                 }
             };
+            window.Closed += (s, e) => view.Dispose();
             view.Source = new Uri(url);
         }
     }
