@@ -79,6 +79,9 @@ namespace WelneNia
 
         public static API_Response Logout_Api() => Call<JToken>("logout");
 
+        /// <summary>One row per purchase (purchase_date as display text); data is an empty list when the call fails.</summary>
+        public static API_Response Get_Purchase_History() => Call("purchase_history", null, new List<Purchase_History_Data>());
+
         /// <summary>data is an empty list when the call fails.</summary>
         public static API_Response Search_Shop_Cources(int course_type, string query, int sub_cat_id, int page) =>
             Call("search", new { course_type, query, sub_cat_id, page }, new List<Course_Data>());

@@ -161,6 +161,12 @@ namespace Api_Server
                     return Ok(Find(Arg("resource_id"))?["pdfs"] ?? new JArray());
                 case "coupons":
                     return Ok(new JObject { ["available"] = new JArray(Coupons(0)), ["redeemed"] = new JArray(Coupons(1)), ["expired"] = new JArray(Coupons(2)) });
+                case "purchase_history":
+                    return Ok(new JArray(Library.Select(l => new JObject
+                    {
+                        ["title"] = Course((string)l["course_id"])?["title"], ["amount"] = Course((string)l["course_id"])?["course_sp"], ["txn_id"] = l["txn_id"],
+                        ["purchase_date"] = DateTimeOffset.FromUnixTimeSeconds(long.Parse((string)l["purchase_date"])).ToString("dd MMM yyyy")
+                    })));
                 case "logout":
                     Signed_In = false;
                     return Reply(true, "Logged out.");
