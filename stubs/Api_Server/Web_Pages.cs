@@ -147,7 +147,8 @@ namespace Api_Server
                 return (title, "<p>Course not found.</p>");
             }
             return (title, $"<p>{E(course["title"])}: price {E(course["course_sp"])} (MRP {E(course["mrp"])}).</p><p>Buyer: {E(d["name"])}, {E(d["email"])}, {E(d["mobile"])}</p>"
-                + "<p><b>Payment status: unpaid.</b> This is a billing stand-in: no payment is taken and nothing is purchased.</p>");
+                + "<p><b>Payment status: unpaid.</b> This is a billing stand-in: no payment is taken and nothing is purchased.</p>"
+                + "<p><button onclick=\"window.chrome.webview.postMessage('close')\">Close</button></p>");
         }
 
         private static IResult Html(string title, string body, int status = 200)
