@@ -48,6 +48,24 @@ public static class Firebase_Database
         await context.Response.WriteAsync(answer);
     }
 
+    /// Writes a value at a path ("a/b/c") as a PUT does; the server puts its start-up data in this way.
+    public static void Put(string path, JToken value)
+    {
+        lock (Lock)
+        {
+            Apply("PUT", path.Split('/'), value, false);
+        }
+    }
+
+    /// The value at a path ("a/b/c"), or null.
+    public static JToken Read(string path)
+    {
+        lock (Lock)
+        {
+            return Get(path.Split('/'))?.DeepClone();
+        }
+    }
+
     /// Runs one REST call on the tree (under Lock); answers the JSON text, or null for an unknown method.
     private static string Apply(string method, string[] segments, JToken body, bool shallow)
     {

@@ -2,6 +2,7 @@
 // POST /socket/managePoll {type: GET_POLL | UPDATE_POLL | GET_LEADERBOARD, poll_id, user_id, name, attempted, timeleft},
 // POST /socket/manageDoubt/getDoubts {user_id, video_id} and /socket/manageDoubt/upVotes {user_id, video_id, upvoted_key}.
 // Works on data.json's polls, poll_answers and doubts, kept in memory with the rest of Platform's state.
+// The polls of videos that chat over Firebase are also put into the Firebase chat tree, where the player reads them.
 using Newtonsoft.Json.Linq;
 
 namespace Api_Server
@@ -89,6 +90,32 @@ namespace Api_Server
             }
         }
 
+        /// <summary>
+        /// Puts the polls of the videos that chat over Firebase into the chat tree, at
+        /// {firebase_root}/{chat_node}/Poll/{firebase_key} with their answer counts, where the player takes and shows them.
+        /// </summary>
+        public void Put_Firebase_Polls()
+        {
+            lock (Db)
+            {
+                foreach (var poll in Db["polls"])
+                {
+                    string path = Firebase_Poll_Path(poll);
+                    if (path != null)
+                    {
+                        Firebase_Database.Put(path, Poll_View(poll, null));
+                    }
+                }
+            }
+        }
+
+        // Where a poll lives in the Firebase chat tree; null when its video chats over MQTT.
+        private string Firebase_Poll_Path(JToken poll)
+        {
+            var video = Find((string)poll["video_id"]);
+            return video == null || (string)video["chat"] == "mqtt" ? null : $"{Setting("firebase_root")}/{video["chat_node"]}/Poll/{poll["firebase_key"]}";
+        }
+
         // A poll by its id or its Firebase key.
         private JToken Poll(string key) => Db["polls"].FirstOrDefault(x => (string)x["id"] == key || (string)x["firebase_key"] == key);
 
@@ -107,11 +134,18 @@ namespace Api_Server
             return view;
         }
 
-        // Right answers first, then more time left; a right answer scores its seconds left.
+        // Right answers first, then more time left; a right answer scores its seconds left. For a Firebase poll the
+        // right answers the players wrote under its users count too.
         private JArray Leaderboard(JToken poll)
         {
             bool Right(JToken a) => (string)a["attempted"] == (string)poll["answer"];
-            return new JArray(Poll_Answers(poll).OrderByDescending(Right).ThenByDescending(a => (double)a["timeleft"]).Select((a, i) => new JObject
+            string path = Firebase_Poll_Path(poll);
+            var players = (path == null ? null : Firebase_Database.Read(path + "/users") as JObject)?.Properties().Select(u => new JObject
+            {
+                ["user_id"] = u.Value["id"], ["name"] = u.Value["name"], ["profile_picture"] = "{host}/static/logo.png", ["attempted"] = u.Value["answer"], ["timeleft"] = u.Value["timeleft"]
+            });
+            var answers = Poll_Answers(poll).Concat(players ?? new JObject[0]);
+            return new JArray(answers.OrderByDescending(Right).ThenByDescending(a => (double)a["timeleft"]).Select((a, i) => new JObject
             {
                 ["user_id"] = a["user_id"], ["name"] = a["name"], ["profile_picture"] = a["profile_picture"], ["rank"] = (i + 1).ToString(),
                 ["points"] = Right(a) ? (string)a["timeleft"] : "0"

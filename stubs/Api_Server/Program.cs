@@ -46,6 +46,7 @@ namespace Api_Server
             app.Map_Web_Pages(platform);
             app.Map_Object_Store(cdn_port);
             app.Map_Firebase();
+            platform.Put_Firebase_Polls();
             app.Map_Poll_Socket(platform);
             app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "static")), RequestPath = "/static" });
             await Mqtt_Broker.Start_Mqtt_Broker(mqtt_port);

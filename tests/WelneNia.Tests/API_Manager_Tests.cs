@@ -10,6 +10,7 @@ using Amazon;
 using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.S3.Model;
+using Firebase.Database.Query;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json;
 using WelneNia.Models;
@@ -194,6 +195,20 @@ namespace WelneNia.Tests
             {
                 await own.App.StopAsync();
             }
+        }
+
+        [Fact]
+        public async Task Firebase_Poll_Is_In_The_Chat_Tree_And_Its_Answer_Ranks()
+        {
+            var poll = Data<Get_Video_Data>(API_Manager.Get_Poll(5009)).poll.Single();
+            var polls = new Firebase.Database.FirebaseClient(Server.Url + "/firebase/").Child("38/chat_master").Child("live_5009").Child("Poll");
+            var node = polls.Child(poll.firebase_key);
+            Assert.Equal("2", (await node.OnceSingleAsync<Poll_Data>()).attempt_2);
+            await node.Child("users").Child("101").PutAsync(new Controls.Poll_SubmitData1 { id = "101", name = "Asha Local", answer = "2", timeleft = "59" });
+            await node.Child("attempt_2").PutAsync("3");
+
+            Assert.Equal("3", (await polls.OnceAsync<Poll_Data>()).Single(p => p.Object.id == poll.id).Object.attempt_2);
+            Assert.Equal(new[] { "101", "201", "203", "204", "202" }, JsonConvert.DeserializeObject<List<leadData>>(API_Manager.GetLeaderboard(poll.firebase_key + "_5009").data.ToString()).Select(l => l.user_id));
         }
 
         [Fact]
