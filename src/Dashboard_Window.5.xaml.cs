@@ -733,6 +733,7 @@ namespace WelneNia
                 if (add_to_library_responce_parms.data != null)
                 {
                     MessageBox.Show("Course has been added to My Library.\nClick OK to Open Content.", "Information", MessageBoxButton.OK);
+                    App.Cache_Management.Course_Purchased(book_displayer.Course_Details.course_detail.id);
                     // This makes the library reload open the free courses filter.
                     redirected_from_free_courses = true;
                     Grid_My_Library_MouseDown(null, null);

@@ -29,7 +29,8 @@ namespace WelneNia.Controls
 
         private static string Date_Text(long unix_seconds)
         {
-            return DateTimeOffset.FromUnixTimeSeconds(unix_seconds).LocalDateTime.ToString("dd MMM yyyy");
+            // The platform's +5:30 clock, as the Dashboard shows its dates.
+            return DateTimeOffset.FromUnixTimeSeconds(unix_seconds).AddHours(5).AddMinutes(30).ToString("dd MMM yyyy");
         }
 
         private void Extend_Button_Click(object sender, RoutedEventArgs e)

@@ -13,7 +13,22 @@ namespace WelneNia
     public class Cache_Management
     {
         public User_Data User_Profile { get; set; }
-        public Change_Decting_Data Change_Decting_Data { get; set; }
+        /// <summary>
+        /// The server's last change time, set at start-up: when it differs from the one the cache
+        /// was kept with, the fetched lists are out of date and are forgotten.
+        /// </summary>
+        public Change_Decting_Data Change_Decting_Data
+        {
+            get;
+            set
+            {
+                if (field != null && value != null && field.Last_Change_Time != value.Last_Change_Time)
+                {
+                    Clear_Cache();
+                }
+                field = value;
+            }
+        }
         public List<Course_Language_Subject_Type_Filters> Course_Language_Subject_Type_Filters_List { get; set; } = new List<Course_Language_Subject_Type_Filters>();
         public List<Shop_Course_Data_Filter> Shop_Course_Data_Filters_List { get; set; } = new List<Shop_Course_Data_Filter>();
         public List<Course_Data> Shop_Data { get; set; } = new List<Course_Data>();

@@ -15,7 +15,7 @@ namespace WelneNia.Partial_View
     /// filled by whichever list the Dashboard sets (contents, FAQ, combo courses, folder,
     /// overview, PDFs). Each item is a Grid tagged with the item's id whose first child is a
     /// Shop_Resource_Viewer tagged with the item; clicking it raises the event for its kind with
-    /// the Grid as sender.
+    /// the Grid as sender (a PDF of a PDF list opens in a viewer instead).
     /// </summary>
     public partial class Book_Details_Viewer : UserControl
     {
@@ -78,15 +78,14 @@ namespace WelneNia.Partial_View
             set { field = value; Show_Rows(new[] { Text_Row(new TextBlock { Text = value.description, TextWrapping = TextWrapping.Wrap }) }); }
         }
 
-        /// <summary>Each PDF opens like a PDF content item (Resource_Click, file_type "1").</summary>
+        /// <summary>
+        /// Each PDF opens here in a viewer: the Dashboard shows the list on a copy of its second
+        /// viewer, which it wires for pdfResourceClick only.
+        /// </summary>
         public List<NewPdfData> pdfListData
         {
             get;
-            set
-            {
-                field = value;
-                Show_Rows(value.Select(pdf => Content_Row(new Shop_Course_Content { id = pdf.id, title = pdf.title, file_type = "1", file_url = pdf.file_url, thumbnail_url = pdf.thumbnail_url })));
-            }
+            set { field = value; Show_Rows(value.Select(pdf => Item_Row(pdf.id, new Shop_Resource_Viewer(pdf, pdf.title, "PDF", pdf.thumbnail_url)))); }
         }
 
         /// <summary>
@@ -165,14 +164,21 @@ namespace WelneNia.Partial_View
             return row;
         }
 
-        /// <summary>Course videos carry a button that asks for their PDFs.</summary>
+        /// <summary>
+        /// Course videos carry a button that asks for their PDFs; App.pdf_click makes the Dashboard
+        /// show them on its PDF page.
+        /// </summary>
         private Grid Content_Row(Content_Item item)
         {
             Grid row = Item_Row(item.id, new Shop_Resource_Viewer(item));
             if (item is Shop_Course_Content && (item.file_type == "3" || item.file_type == "10"))
             {
                 Button pdf_button = new Button { Content = "PDFs", Tag = item, Padding = new Thickness(10, 3, 10, 3), Margin = new Thickness(8), HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Center };
-                pdf_button.Click += (sender, e) => pdfResourceClick?.Invoke(sender, e);
+                pdf_button.Click += (sender, e) =>
+                {
+                    App.pdf_click = true;
+                    pdfResourceClick?.Invoke(sender, e);
+                };
                 row.Children.Add(pdf_button);
             }
             return row;
@@ -188,6 +194,11 @@ namespace WelneNia.Partial_View
         private void Item_Row_Click(object sender, MouseButtonEventArgs e)
         {
             object item = ((sender as Grid).Children[0] as Shop_Resource_Viewer).Tag;
+            if (item is NewPdfData pdf)
+            {
+                new Web_Link_Viewer(pdf.title, pdf.file_url + "#toolbar=0", false) { Owner = Window.GetWindow(this), Topmost = true }.ShowDialog();
+                return;
+            }
             EventHandler handler = item is FolderResult ? folder_Click : item is FileResult ? folder_Resource_Click : item is Course_Data ? Combo_Click : Resource_Click;
             handler?.Invoke(sender, e);
         }

@@ -58,10 +58,13 @@ namespace WelneNia.Partial_View
             No_Data_Text.Visibility = items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
-        /// <summary>Unix seconds as local date and time; any other text is shown as it is.</summary>
+        /// <summary>
+        /// Unix seconds on the platform's +5:30 clock, as the Dashboard's messages give them; any
+        /// other text is shown as it is.
+        /// </summary>
         private static string Date_Text(string unix_seconds)
         {
-            return long.TryParse(unix_seconds, out long seconds) ? DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime.ToString("dd MMM yyyy hh:mm tt") : unix_seconds;
+            return long.TryParse(unix_seconds, out long seconds) ? DateTimeOffset.FromUnixTimeSeconds(seconds).AddHours(5).AddMinutes(30).ToString("dd MMM yyyy hh:mm tt") : unix_seconds;
         }
 
         private void Card_Click(object sender, MouseButtonEventArgs e)

@@ -165,7 +165,7 @@ namespace Api_Server
                     return Ok(new JArray(Library.Select(l => new JObject
                     {
                         ["title"] = Course((string)l["course_id"])?["title"], ["amount"] = Course((string)l["course_id"])?["course_sp"], ["txn_id"] = l["txn_id"],
-                        ["purchase_date"] = DateTimeOffset.FromUnixTimeSeconds(long.Parse((string)l["purchase_date"])).ToString("dd MMM yyyy")
+                        ["purchase_date"] = DateTimeOffset.FromUnixTimeSeconds(long.Parse((string)l["purchase_date"])).AddHours(5).AddMinutes(30).ToString("dd MMM yyyy")
                     })));
                 case "logout":
                     Signed_In = false;

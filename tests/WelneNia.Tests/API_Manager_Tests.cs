@@ -216,7 +216,7 @@ namespace WelneNia.Tests
             var coupons = Data<Coupon_List_Data_Responce_Params>(API_Manager.Get_Coupon_List());
             Assert.Equal(new[] { "WELCOME50", "FESTIVE20", "OLD10" }, new[] { coupons.available, coupons.redeemed, coupons.expired }.Select(c => c.Single().coupon_code));
             Assert.Equal("Reasoning Pro", coupons.available[0].courses[0].title);
-            Assert.Equal("9001", JsonConvert.DeserializeObject<List<NewPdfData>>(API_Manager.Get_PDf_List_Api("5001").data.ToString()).Single().id);
+            Assert.Equal("9001", JsonConvert.DeserializeObject<List<NewPdfData>>(API_Manager.Get_PDf_List_Api("5002").data.ToString()).Single().id);
         }
 
         [Fact]

@@ -110,6 +110,21 @@ namespace WelneNia.Tests
         }
 
         [Fact]
+        public void Saved_Cache_Is_Dropped_When_The_Server_Changed_Since()
+        {
+            var cache = Filled_Cache(Folder);
+            cache.Change_Decting_Data = new Change_Decting_Data { Last_Change_Time = "100" };
+            cache.Save_Data_To_Local();
+            var same = new Cache_Management(Folder);
+            same.Change_Decting_Data = new Change_Decting_Data { Last_Change_Time = "100" };
+            Assert.Equal(2, same.My_Library_Data.Count);
+            var changed = new Cache_Management(Folder);
+            changed.Change_Decting_Data = new Change_Decting_Data { Last_Change_Time = "200" };
+            Assert.Null(changed.My_Library_Data);
+            Assert.Empty(changed.Shop_Data);
+        }
+
+        [Fact]
         public void Purchase_Marks_The_Shop_Course_And_Reloads_The_Library()
         {
             var cache = Filled_Cache(Folder);
