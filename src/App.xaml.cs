@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
+using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
 using WelneNia.Models;
 
@@ -21,6 +22,11 @@ namespace WelneNia
         public static string Version = "1.0.0";
         public static UIElement Offline_File_Downloader;
         public static List<Position_Data> Position_list = new List<Position_Data>();
+        /// <summary>
+        /// What the web page windows and views create their WebView2 with: the browser data goes
+        /// under %LOCALAPPDATA%, since the program's folder (WebView2's default) may be read-only.
+        /// </summary>
+        public static CoreWebView2CreationProperties Web_View_Properties;
 
         public static string User_ID = "", User_Name = "", mobile_number = "", PurchaseDate = "", folder_id = "0";
         public static string Cat_Type = "0", IsLayoutHorizontal = "0", Downloads = "0", isPinEnable = "0", isDeleteButtonEnable = "0", isSubjectLayoutGrid = "0", in_app_pdf_download = "0";
@@ -46,6 +52,7 @@ namespace WelneNia
             Cache_Management = new Cache_Management(Data_Folder);
             localDatabase = new LocalDatabase(Path.Combine(Data_Folder, "local.db"));
             Offline_File_Downloader = new Data_not_found();
+            Web_View_Properties = new CoreWebView2CreationProperties { UserDataFolder = Path.Combine(Data_Folder, "WebView2") };
             LibVLCSharp.Shared.Core.Initialize();
             base.OnStartup(e);
         }

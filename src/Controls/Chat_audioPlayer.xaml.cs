@@ -24,6 +24,13 @@ namespace WelneNia.Controls
                 Player.Stop();
                 Show_Playing(false);
             };
+            // The player is not part of the page: it stops when the bubble leaves the screen
+            // (its chat or window closed), or the audio would play on.
+            Unloaded += (s, e) =>
+            {
+                Player.Stop();
+                Show_Playing(false);
+            };
         }
 
         private void Play_Button_Click(object sender, RoutedEventArgs e)

@@ -24,16 +24,14 @@ namespace WelneNia.Controls
             Reset_Filter_Selection(new List<Course_Language>());
         }
 
-        public Course_Language Selected_Language
-        {
-            get { return Language_List.SelectedItem as Course_Language ?? All_Languages; }
-        }
+        /// <summary>
+        /// The applied choices. They are plain values, not read from the controls, because the
+        /// shop's worker thread reads them (Get_Course_List_With_Filters).
+        /// </summary>
+        public Course_Language Selected_Language { get; private set; } = All_Languages;
 
         /// <summary>-1 any price, 0 free, 1 paid.</summary>
-        public int Course_Type
-        {
-            get { return Free_Price.IsChecked == true ? 0 : Paid_Price.IsChecked == true ? 1 : -1; }
-        }
+        public int Course_Type { get; private set; } = -1;
 
         /// <summary>
         /// Selects "All" language and any price; with a list, the language choices are replaced
@@ -47,6 +45,8 @@ namespace WelneNia.Controls
             }
             Language_List.SelectedIndex = 0;
             Any_Price.IsChecked = true;
+            Selected_Language = All_Languages;
+            Course_Type = -1;
         }
 
         /// <summary>False on the first call after creation or Unregister, true afterwards.</summary>
@@ -65,6 +65,8 @@ namespace WelneNia.Controls
 
         private void Apply_Button_Click(object sender, RoutedEventArgs e)
         {
+            Selected_Language = Language_List.SelectedItem as Course_Language ?? All_Languages;
+            Course_Type = Free_Price.IsChecked == true ? 0 : Paid_Price.IsChecked == true ? 1 : -1;
             if (TemplatedParent is ContextMenu menu)
             {
                 menu.IsOpen = false;

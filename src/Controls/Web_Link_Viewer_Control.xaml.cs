@@ -16,6 +16,7 @@ namespace WelneNia.Controls
             Tag = title;
             if (Uri.TryCreate(url, UriKind.Absolute, out Uri address))
             {
+                Display_Area.CreationProperties = App.Web_View_Properties;
                 Display_Area.Source = address;
             }
             else

@@ -15,6 +15,7 @@ namespace WelneNia
             InitializeComponent();
             Title = title;
             Html_Text = html_text;
+            Web_View.CreationProperties = App.Web_View_Properties;
         }
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)

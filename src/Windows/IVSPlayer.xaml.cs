@@ -24,7 +24,7 @@ namespace WelneNia
         private readonly LibVLC Lib_VLC = new LibVLC();
         private readonly MediaPlayer Media_Player;
         private readonly Chat_Control Chat;
-        private bool Paused;
+        private bool Paused, Is_Closed;
 
         public IVSPlayer(string Title, string Video_Link, string Watermark, Dashboard_Window Parent_Window, bool Is_Live_Video, string user_mobile, string user_Name, string user_id, string chat_Node, string res_id, string Course_ID, bool is_locked, string isdrm, string video_filename, string Vod_chat, Shop_Course_Content shop_Course_Content, Bottom Bottom_menu, Live_Video_Data_New live_Video_Data_New, string tile_ID)
             : this(Title, Video_Link, Watermark, Is_Live_Video, user_mobile, user_Name, user_id, chat_Node, res_id, Course_ID, is_locked, Vod_chat, Bottom_menu)
@@ -72,7 +72,14 @@ namespace WelneNia
             Video_View.MediaPlayer = Media_Player;
             try
             {
-                using (Media media = new Media(Lib_VLC, new Uri(await Stream_Url(Video_Link))))
+                Uri stream = new Uri(await Stream_Url(Video_Link));
+                // YoutbeLive's look-up takes a while; once the window has closed, VLC is released
+                // and must not be touched.
+                if (Is_Closed)
+                {
+                    return;
+                }
+                using (Media media = new Media(Lib_VLC, stream))
                 {
                     Media_Player.Play(media);
                 }
@@ -112,6 +119,7 @@ namespace WelneNia
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            Is_Closed = true;
             Media_Player.Stop();
             Media_Player.Dispose();
             Lib_VLC.Dispose();

@@ -25,6 +25,7 @@ namespace WelneNia
             Download_Name = title;
             Download_Button.Visibility = can_download ? Visibility.Visible : Visibility.Collapsed;
             Page_Uri = To_Uri(url);
+            Viewer.CreationProperties = App.Web_View_Properties;
             Viewer.Source = Page_Uri;
         }
 

@@ -34,6 +34,7 @@ namespace WelneNia
                 }
             };
             window.Closed += (s, e) => view.Dispose();
+            view.CreationProperties = App.Web_View_Properties;
             view.Source = new Uri(url);
         }
     }
