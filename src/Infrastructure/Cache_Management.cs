@@ -39,10 +39,6 @@ namespace WelneNia
 
         private string Cache_File;
 
-        public Cache_Management()
-        {
-        }
-
         /// <summary>
         /// Reads the cache saved in Cache_Folder, if there is one.
         /// </summary>
