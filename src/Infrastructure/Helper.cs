@@ -9,7 +9,7 @@ namespace WelneNia
 {
     public static class Helper
     {
-        /// <summary>The window that was last made current; dialogs are owned by it.</summary>
+        /// <summary>The window that was last made current (the video player records itself).</summary>
         public static Window Current_Window;
 
         /// <summary>
