@@ -57,7 +57,13 @@ namespace Api_Server
         /// <summary>The reply as JSON, with "{host}" made this server's own address.</summary>
         public static IResult Json(HttpContext http, JToken reply)
         {
-            return Results.Content(reply.ToString().Replace("{host}", $"{http.Request.Scheme}://{http.Request.Host}"), "application/json");
+            return Results.Content(With_Host(http, reply.ToString()), "application/json");
+        }
+
+        /// <summary>The text with "{host}" made this server's own address.</summary>
+        public static string With_Host(HttpContext http, string text)
+        {
+            return text.Replace("{host}", $"{http.Request.Scheme}://{http.Request.Host}");
         }
 
         private static X509Certificate2 Cdn_Certificate(string path)

@@ -75,7 +75,7 @@ namespace Api_Server
             }
             var page = build(data, cipher);
             string rows = string.Concat(data.Properties().Where(p => p.Name != "jwt").Select(p => $"<tr><td>{E(p.Name)}</td><td>{E(p.Value)}</td></tr>"));
-            return Html(page.Title, page.Body.Replace("{host}", $"{http.Request.Scheme}://{http.Request.Host}") + $"<h3>Request</h3><table border=\"1\">{rows}</table>");
+            return Html(page.Title, Server.With_Host(http, page.Body) + $"<h3>Request</h3><table border=\"1\">{rows}</table>");
         }
 
         private static (string, string) Html_Content(Platform platform, JObject d)
