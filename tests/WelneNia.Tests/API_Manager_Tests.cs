@@ -295,14 +295,14 @@ namespace WelneNia.Tests
         }
 
         [Fact]
-        public void Test_Attempt_Is_Recorded_And_Scored()
+        public async Task Test_Attempt_Is_Recorded_And_Scored()
         {
             var test = new Dictionary<string, string> { ["user_id"] = "101", ["course_id"] = "2", ["test_id"] = "8001", ["lang"] = "1", ["state"] = "0", ["test_type"] = "0", ["first_attempt"] = "1" };
             Assert.Contains("You have not attempted", Page("web/LiveTest/result_window", test));
             string attempt = Page("web/LiveTest/attempt_now_window", test);
             string cipher = WebUtility.HtmlDecode(attempt.Split("name=\"data\" value=\"")[1].Split('"')[0]);
-            var submitted = Web.PostAsync(Server.Url + "/web/LiveTest/submit", new FormUrlEncodedContent(new Dictionary<string, string> { ["data"] = cipher, ["q0"] = "1" })).Result;
-            Assert.Contains("test_submitted", submitted.Content.ReadAsStringAsync().Result);
+            var submitted = await Web.PostAsync(Server.Url + "/web/LiveTest/submit", new FormUrlEncodedContent(new Dictionary<string, string> { ["data"] = cipher, ["q0"] = "1" }));
+            Assert.Contains("test_submitted", await submitted.Content.ReadAsStringAsync());
             Assert.Contains("Score: 1 / 1", Page("web/LiveTest/learn_result_window", test));
             Assert.Equal("1", Data<List<Test_Series_Data>>(API_Manager.Get_Live_Test(1, 0)).Single(t => t.id == "8001").state);
         }
