@@ -1,5 +1,5 @@
 // Stands in for the Firebase Realtime Database the chat controls use: its REST protocol under /firebase/{path}.json on
-// one JSON tree in memory (GET with ?shallow=true, PUT, POST, and GET with Accept: text/event-stream).
+// one JSON tree in memory (GET with ?shallow=true, PUT, POST, PATCH, DELETE, and GET with Accept: text/event-stream).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +33,7 @@ public static class Firebase_Database
             await Stream(context, segments);
             return;
         }
-        JToken body = method != "PUT" && method != "POST" ? null : JToken.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync());
+        JToken body = method == "GET" || method == "DELETE" ? null : JToken.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync());
         string answer;
         lock (Lock)
         {
@@ -76,17 +76,27 @@ public static class Firebase_Database
                 return Json(shallow && node is JObject children ? new JObject(children.Properties().Select(child => new JProperty(child.Name, true))) : node);
             case "PUT":
                 Set(segments, body);
-                Notify(segments, body);
+                Notify("put", segments, body);
                 return Json(body);
             case "POST":
                 // Push key: '-' and a fixed-width hex time stamp, so keys sort in the order they were made.
                 long stamp = Math.Max(DateTime.UtcNow.Ticks, Last_Key_Stamp + 1);
                 Last_Key_Stamp = stamp;
                 string key = "-" + stamp.ToString("x16");
-                string[] child = segments.Append(key).ToArray();
-                Set(child, body);
-                Notify(child, body);
+                Set(segments.Append(key).ToArray(), body);
+                Notify("put", segments.Append(key).ToArray(), body);
                 return Json(new JObject { ["name"] = key });
+            case "PATCH":
+                foreach (var child in ((JObject)body).Properties())
+                {
+                    Set(segments.Append(child.Name).ToArray(), child.Value);
+                }
+                Notify("patch", segments, body);
+                return Json(body);
+            case "DELETE":
+                Set(segments, null);
+                Notify("put", segments, null);
+                return "null";
             default:
                 return null;
         }
@@ -132,18 +142,18 @@ public static class Firebase_Database
     }
 
     /// Tells each stream about a write: with the path relative to the stream's node if the write lies inside it,
-    /// or as a fresh put of the whole node if the write replaced one of its parents.
-    private static void Notify(string[] segments, JToken data)
+    /// or as a fresh "put" of the whole node if the write replaced one of its parents.
+    private static void Notify(string event_name, string[] segments, JToken data)
     {
         foreach (var listener in Listeners)
         {
             if (Starts_With(segments, listener.Path))
             {
-                listener.Events.Writer.TryWrite(Event(segments.Skip(listener.Path.Length), data));
+                listener.Events.Writer.TryWrite(Event(event_name, segments.Skip(listener.Path.Length), data));
             }
             else if (Starts_With(listener.Path, segments))
             {
-                listener.Events.Writer.TryWrite(Event(new string[0], Get(listener.Path)));
+                listener.Events.Writer.TryWrite(Event("put", new string[0], Get(listener.Path)));
             }
         }
     }
@@ -153,10 +163,10 @@ public static class Firebase_Database
         return path.Length >= prefix.Length && path.Take(prefix.Length).SequenceEqual(prefix);
     }
 
-    private static string Event(IEnumerable<string> relative_path, JToken data)
+    private static string Event(string event_name, IEnumerable<string> relative_path, JToken data)
     {
         var change = new JObject { ["path"] = "/" + string.Join("/", relative_path), ["data"] = data ?? JValue.CreateNull() };
-        return "event: put\ndata: " + Json(change) + "\n\n";
+        return "event: " + event_name + "\ndata: " + Json(change) + "\n\n";
     }
 
     private static string Json(JToken token)
@@ -171,7 +181,7 @@ public static class Firebase_Database
         lock (Lock)
         {
             Listeners.Add(listener);
-            listener.Events.Writer.TryWrite(Event(new string[0], Get(segments)));
+            listener.Events.Writer.TryWrite(Event("put", new string[0], Get(segments)));
         }
         context.Response.ContentType = "text/event-stream";
         try
