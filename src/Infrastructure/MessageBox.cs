@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace WelneNia
 {
-    public enum DialogResult { None, OK, Yes, No }
+    public enum DialogResult { None, OK, Cancel, Yes, No }
 
     /// <summary>
     /// The program's message box: shows Custom_Message_Box on the UI thread, from any thread,
@@ -44,7 +44,7 @@ namespace WelneNia
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Topmost = true;
             StackPanel Button_Row = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            if (buttons == MessageBoxButton.YesNo)
+            if (buttons == MessageBoxButton.YesNo || buttons == MessageBoxButton.YesNoCancel)
             {
                 Add_Button(Button_Row, "Yes", WelneNia.DialogResult.Yes);
                 Add_Button(Button_Row, "No", WelneNia.DialogResult.No);
@@ -52,6 +52,10 @@ namespace WelneNia
             else
             {
                 Add_Button(Button_Row, "OK", WelneNia.DialogResult.OK);
+            }
+            if (buttons == MessageBoxButton.OKCancel || buttons == MessageBoxButton.YesNoCancel)
+            {
+                Add_Button(Button_Row, "Cancel", WelneNia.DialogResult.Cancel);
             }
             StackPanel Body = new StackPanel { Margin = new Thickness(20) };
             Body.Children.Add(new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, MaxWidth = 400, Margin = new Thickness(0, 0, 0, 15) });
