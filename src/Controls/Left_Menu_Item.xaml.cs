@@ -5,8 +5,8 @@ using System.Windows.Media;
 namespace WelneNia.Controls
 {
     /// <summary>
-    /// An entry of the Dashboard's left navigation: icon over label, highlighted while
-    /// Is_Selected. Clicks arrive as the inherited MouseDown.
+    /// An entry of the Dashboard's left navigation: a label, highlighted while Is_Selected.
+    /// Clicks arrive as the inherited MouseDown.
     /// </summary>
     public partial class Left_Menu_Item : UserControl
     {
@@ -17,12 +17,6 @@ namespace WelneNia.Controls
         public Left_Menu_Item()
         {
             InitializeComponent();
-        }
-
-        public ImageSource Icon
-        {
-            get { return Icon_Image.Source; }
-            set { Icon_Image.Source = value; }
         }
 
         public string Text
