@@ -9,7 +9,7 @@ using WelneNia.Partial_View;
 namespace WelneNia
 {
     /// <summary>
-    /// The dashboard's state and its constructor. Video_Player_Error is declared with the player.
+    /// The dashboard's state and its constructor.
     /// </summary>
     public partial class Dashboard_Window : Window
     {
@@ -56,6 +56,12 @@ namespace WelneNia
         private bool Combo_Course, Book_Refreshed, Is_Shop_Book_Refreshing_Needed, Grid_Shop_Clicked, is_Folder_Click, is_coupon_available, redirected_from_free_courses, back_button, Is_Loading_More_Data, Is_Page_Loading_Completed, chat_Save_PDF, isSubjectTopicSkip, course_purchasing_redirection, click_once, Live_Test_Completed, Live_Loading_Completed;
         // False only while a side-menu page is shown; Back then goes to My Library first.
         private bool homemenu = true;
+
+        /// <summary>
+        /// The player's load error ("" when the video played); the caller shows "Unable to play
+        /// video" when it is set.
+        /// </summary>
+        public string Video_Player_Error { get; set; }
 
         public Dashboard_Window()
         {
