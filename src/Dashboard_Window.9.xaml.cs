@@ -185,7 +185,7 @@ namespace WelneNia
                 payment_Window.ShowDialog();
                 Topmost = true;
                 // Only an explicit false pops the current display window and reapplies the shop
-                // filters. True or null reloads My Library with the new course.
+                // filters. True or null reloads My Library.
                 if (payment_Window.DialogResult == false)
                 {
                     Display_Windows.Pop();
