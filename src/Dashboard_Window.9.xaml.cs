@@ -185,13 +185,17 @@ namespace WelneNia
                 payment_Window.ShowDialog();
                 Topmost = true;
                 // Only an explicit false pops the current display window and reapplies the shop
-                // filters. True or null reloads My Library.
+                // filters. True or null marks the course purchased and reloads My Library.
                 if (payment_Window.DialogResult == false)
                 {
                     Display_Windows.Pop();
                     Shop_Filters_Apply_Filter_Clicked(null, null);
                 }
-                else Grid_My_Library_MouseDown(My_Library, null);
+                else
+                {
+                    App.Cache_Management.Course_Purchased(course_data.id);
+                    Grid_My_Library_MouseDown(My_Library, null);
+                }
 
             }
 
