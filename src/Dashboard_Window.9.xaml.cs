@@ -465,6 +465,7 @@ namespace WelneNia
             Shop_Course_Search.Visibility = Visibility.Hidden;
             Reset_Menu_Color();
             Grid_Chat.Is_Selected = true;
+            Reset_pdf_UI();
             Page_Heading.Text = "Chats";
             Display_Windows.Clear();
             Tiles_Area.Children.Clear();
@@ -485,6 +486,8 @@ namespace WelneNia
             if (response != null)
             {
                 Chat_section chat_Section = new Chat_section("hello alex", User_Profile_Details.name, User_Profile_Details.mobile, "123", User_Profile_Details.id, response);
+                chat_Section.On_savepdf_toDashBoard += openPDF_File;
+                chat_Section.On_saveLink_toDashBoard += openWebLink_File;
                 Display_Area.Children.Clear();
                 Display_Area.Children.Add(chat_Section);
             }

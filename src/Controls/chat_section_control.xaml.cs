@@ -618,6 +618,20 @@ namespace WelneNia.Controls
             }
             catch (Exception ex) { }
         }
+        /// <summary>
+        /// Leaving the room (another course picked, or another page) ends its subscription and
+        /// marks the user offline, as Chat_Control.Dispose_Objects does for the live chat.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (Subscribe_Live1 != null)
+            {
+                Subscribe_Live1.Dispose();
+                Subscribe_Live1 = null;
+            }
+            Update_Status(false);
+        }
+
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
 
@@ -860,10 +874,9 @@ namespace WelneNia.Controls
                 try
                 {
                     string fetchid = Msginfo.reply_Id;
-                    // reply_Id is used as a position in Chat_Holder, so this only lands on the
-                    // right message when message ids match panel order. An empty or non-numeric id
-                    // throws and is ignored below.
-                    UIElement test = Chat_Holder.Children[Convert.ToInt32(fetchid)]; // get object by index
+                    // The quoted message is the wrapper Grid whose bubble has reply_Id as its
+                    // message id. When none has, offsetCalc throws and the catch below ignores it.
+                    UIElement test = Chat_Holder.Children.OfType<Grid>().FirstOrDefault(g => g.Children.OfType<Chat_Bubble>().Any(b => b.msgInfo.message_id == fetchid));
                     double a = offsetCalc(test);
                     scrolltosearchresult(Convert.ToInt32(a));
 
@@ -992,8 +1005,13 @@ namespace WelneNia.Controls
 
         private void openpdf_file(object sender, EventArgs e)
         {
-
-
+            string url = (sender as Chat_pdf_displayer).pdfurl;
+            App.pdf_Name = (sender as Chat_pdf_displayer).msgInfo.Name;
+            App.chat_message_PDF_URL = url;
+            if (On_savepdf != null)
+            {
+                On_savepdf(this, e);
+            }
         }
 
         private void Message_Composer_PreviewKeyDown_1(object sender, System.Windows.Input.KeyEventArgs e)
@@ -1108,7 +1126,7 @@ namespace WelneNia.Controls
                             isplaying = false,
                             reply_Content = string.IsNullOrEmpty(replyMess.Text) ? "" : replyMess.Text, // Reply content from the UI
                             reply_Id = string.IsNullOrEmpty(replyMess.Text) ? "" : ID, // Reply ID
-                            message_id = countmessage.ToString() // Message ID (based on your countmessage)
+                            message_id = (++countmessage).ToString() // Message ID: the next after countmessage, as for a text message
                         };
 
                         // Send the message

@@ -47,6 +47,12 @@ namespace WelneNia.Partial_View
         }
 
         /// <summary>
+        /// A room's PDF or link click, handed on to the dashboard (App holds the address).
+        /// </summary>
+        public event EventHandler On_savepdf_toDashBoard;
+        public event EventHandler On_saveLink_toDashBoard;
+
+        /// <summary>
         /// Each click builds a fresh chat control. Clearing this grid also removes welcome_box, so
         /// it does not come back.
         /// </summary>
@@ -55,6 +61,8 @@ namespace WelneNia.Partial_View
             welcome_box.Visibility = Visibility.Collapsed;
             var course = (sender as Messages_Control).course;
             var m = new Chat_section_control(course.title, course.id,Id, Name, Mobile);
+            m.On_savepdf += (s, ev) => On_savepdf_toDashBoard?.Invoke(this, ev);
+            m.On_openWebViewLink += (s, ev) => On_saveLink_toDashBoard?.Invoke(this, ev);
             MessagesStackPanel.Children.Clear();
             MessagesStackPanel.Children.Add(m);
         }
