@@ -29,11 +29,13 @@ namespace WelneNia
         public IVSPlayer(string Title, string Video_Link, string Watermark, Dashboard_Window Parent_Window, bool Is_Live_Video, string user_mobile, string user_Name, string user_id, string chat_Node, string res_id, string Course_ID, bool is_locked, string isdrm, string video_filename, string Vod_chat, Shop_Course_Content shop_Course_Content, Bottom Bottom_menu, Live_Video_Data_New live_Video_Data_New, string tile_ID)
             : this(Title, Video_Link, Watermark, Is_Live_Video, user_mobile, user_Name, user_id, chat_Node, res_id, Course_ID, is_locked, Vod_chat, Bottom_menu)
         {
+            Parent_Window.Video_Player_Error = "";
         }
 
         public IVSPlayer(string Title, string Video_Link, string Watermark, Dashboard_Window Parent_Window, bool Is_Live_Video, string user_mobile, string user_Name, string user_id, string chat_Node, string res_id, string Course_ID, bool is_locked, string isdrm, string video_filename, string Vod_chat, FileResult shop_Course_Content, Bottom Bottom_menu, string tile_ID)
             : this(Title, Video_Link, Watermark, Is_Live_Video, user_mobile, user_Name, user_id, chat_Node, res_id, Course_ID, is_locked, Vod_chat, Bottom_menu)
         {
+            Parent_Window.Video_Player_Error = "";
         }
 
         private IVSPlayer(string Title, string Video_Link, string Watermark, bool Is_Live_Video, string user_mobile, string user_Name, string user_id, string chat_Node, string res_id, string Course_ID, bool is_locked, string Vod_chat, Bottom Bottom_menu)
