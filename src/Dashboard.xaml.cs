@@ -50,6 +50,7 @@ namespace WelneNia
             if (Current_Selected_Resource.file_type == "st")
             {
                 TestId = Current_Selected_Resource.id;
+                Test_Course_ID = Course_Details.course_detail.id;
                 // long.Parse throws on an empty or non-numeric start_date. If epoch exactly equals
                 // the start, neither branch runs and nothing is shown.
                 if (epoch > long.Parse(Current_Selected_Resource.start_date) * 1000)
@@ -540,6 +541,7 @@ namespace WelneNia
             if (Current_Selected_Resource.file_type == "st")
             {
                 TestId = Current_Selected_Resource.id;
+                Test_Course_ID = Course_Details.course_detail.id;
                 if (epoch > long.Parse(Current_Selected_Resource.start_date) * 1000)
                 {
                     test_Series_Controls = new Subjective_Test_Series_Controls(

@@ -775,15 +775,15 @@ namespace WelneNia
                         if (!string.IsNullOrEmpty(subjective_Test_Model.discussion_video.file_url))
                         {
                             // The discussion file_url is always treated as a bare YouTube id and
-                            // prefixed. It plays with the chat details of
-                            // Current_Selected_Resource.
+                            // prefixed. It plays, without chat, as the test being viewed (TestId)
+                            // of its course.
                             Current_Playing_Video_URL = "https://www.youtube.com/watch?v=" + subjective_Test_Model.discussion_video.file_url;
 
-                            var Video_Player = new YoutbeLive(Current_Selected_Resource.title, Current_Playing_Video_URL, User_Profile_Details.mobile, this,
+                            var Video_Player = new YoutbeLive(subjective_Test_Model.test_series_name, Current_Playing_Video_URL, User_Profile_Details.mobile, this,
                    false, User_Profile_Details.mobile, User_Profile_Details.name, User_Profile_Details.id,
-                   Current_Selected_Resource.chat_node, Current_Selected_Resource.id, Current_Selected_Resource.payload.course_id,
-                   Current_Selected_Resource.is_chat_locked == "1", Current_Selected_Resource.is_drm, Current_Selected_Resource.vdc_id,
-                   null, null, Bottom_menu, null, Current_Selected_Resource.payload.tile_id)
+                   null, TestId, Test_Course_ID,
+                   false, null, null,
+                   null, null, Bottom_menu, null, null)
                             {
                                 Owner = this,
                                 Topmost = true

@@ -265,6 +265,7 @@ namespace WelneNia
                 // TestId is set only for subjective tests. The upload key and the local cache file
                 // name both use it.
                 TestId = Current_Live_Test.id;
+                Test_Course_ID = Current_Live_Test.course_id;
                 // start_date, end_date and is_reattempt must be numeric strings, or long.Parse
                 // throws here.
                 if (timestamp > long.Parse(Current_Live_Test.start_date) * 1000)

@@ -17,7 +17,7 @@ namespace WelneNia
         private Course_Details_Data Course_Details;
         private Shop_Course_Content Current_Selected_Stream, Current_Selected_Resource;
         private FileResult Current_Selected_folder;
-        private string Current_Stream_Id, Current_Playing_Video_URL, TestId, filePath, local_url, Recent_Resource_Name, PDF_Downloading_Link, video_token, subjective_test_link, pdf_saving_location, Shop_Course_Search_String;
+        private string Current_Stream_Id, Current_Playing_Video_URL, TestId, Test_Course_ID, filePath, local_url, Recent_Resource_Name, PDF_Downloading_Link, video_token, subjective_test_link, pdf_saving_location, Shop_Course_Search_String;
         private string Temp_PDF_File_Path = Path.Combine(Path.GetTempPath(), "WelneNia_download.tmp");
         private Window Current_Open_Window;
         private Subjective_Test_Series_Controls test_Series_Controls;
