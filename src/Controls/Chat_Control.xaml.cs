@@ -204,6 +204,10 @@ namespace WelneNia.Controls
 
         public void Focus_On_Parent_Main_Window()
         {
+            if (Focus_On_Main_Window != null)
+            {
+                Focus_On_Main_Window(this, null);
+            }
         }
         private async void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
