@@ -51,7 +51,11 @@ namespace WelneNia
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", clientdetails.S3_Endpoint_URL);
             Cache_Management = new Cache_Management(Data_Folder);
             localDatabase = new LocalDatabase(Path.Combine(Data_Folder, "local.db"));
-            Offline_File_Downloader = new Data_not_found();
+            Offline_File_Downloader = new Data_not_found
+            {
+                img = { Source = Helper.GetImageFromResource("Images/No_Data.png"), Width = 200, Height = 200 },
+                message = { Text = "Nothing has been downloaded yet.", FontSize = 20, FontWeight = FontWeights.Bold }
+            };
             Web_View_Properties = new CoreWebView2CreationProperties { UserDataFolder = Path.Combine(Data_Folder, "WebView2") };
             LibVLCSharp.Shared.Core.Initialize();
             base.OnStartup(e);

@@ -311,7 +311,8 @@ namespace WelneNia
                     book_displayer.Course_OverView = Course_Overview_Data;
                 }                
                 // The first load of a new view records its tile, calling place and heading, then
-                // clears Is_New_Window. Later pages then go through the else branch.
+                // clears Is_New_Window. Later pages and other tiles go through the else branch,
+                // which records them too, so a load more fetches the list that is shown.
                 if (!Is_Loading_More_Data && Is_New_Window)
                 {
                     book_displayer.Loaded_With_Tile = Selected_Tile;
@@ -329,6 +330,9 @@ namespace WelneNia
                 }
                 else
                 {
+                    book_displayer.Loaded_With_Tile = Selected_Tile;
+                    book_displayer.Page_Loaded_Type = API_Calling_Place;
+                    this.book_Displayer = book_displayer;
                     Display_Area.Children.Clear();
                     Display_Area.Children.Add(book_displayer);
                     Is_Loading_More_Data = false;

@@ -274,7 +274,7 @@ namespace WelneNia
             Tiles_Area.Children.Clear();
             GC.Collect();
             Current_Layer = 0;
-            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("F.A.Q.", "https://WelneNia.example/faqs/");
+            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("F.A.Q.", App.clientdetails.faqs);
             Display_Area.Children.Clear();
             Display_Area.Children.Add(control);
             Security_Message_Area.Visibility = Visibility.Hidden;
@@ -293,7 +293,7 @@ namespace WelneNia
             Tiles_Area.Children.Clear();
             GC.Collect();
             Current_Layer = 0;
-            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("Offline Batch", "https://courses.WelneNia.example/offlineadmission/home.php");
+            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("Offline Batch", App.clientdetails.offlinebatch);
             Display_Area.Children.Clear();
             Display_Area.Children.Add(control);
             Security_Message_Area.Visibility = Visibility.Hidden;
@@ -332,8 +332,6 @@ namespace WelneNia
             Tiles_Area.Children.Clear();
             GC.Collect();
             Current_Layer = 0;
-            // The terms link comes from the client details, while the other legal pages use fixed
-            // links.
             Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("Terms and conditions", App.clientdetails.termsandservice);
             Display_Area.Children.Clear();
             Display_Area.Children.Add(control);
@@ -352,7 +350,7 @@ namespace WelneNia
             Tiles_Area.Children.Clear();
             GC.Collect();
             Current_Layer = 0;
-            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("Privacy policy", "https://WelneNia.example/en/privacy-policy");
+            Web_Link_Viewer_Control control = new Web_Link_Viewer_Control("Privacy policy", App.clientdetails.privacypolicy);
             Display_Area.Children.Clear();
             Display_Area.Children.Add(control);
             Security_Message_Area.Visibility = Visibility.Hidden;

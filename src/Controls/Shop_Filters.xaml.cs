@@ -57,10 +57,12 @@ namespace WelneNia.Controls
             return was_registered;
         }
 
+        /// <summary>Drops the handler and selects "All" language and any price again.</summary>
         public void Unregister()
         {
             registered = false;
             Apply_Filter_Clicked = null;
+            Reset_Filter_Selection();
         }
 
         private void Apply_Button_Click(object sender, RoutedEventArgs e)

@@ -84,10 +84,21 @@ namespace WelneNia
             }
         }
 
+        /// <summary>
+        /// Drops the course from the library list and marks it not purchased wherever else it is
+        /// cached (the reverse of Course_Purchased), so the shop offers it again.
+        /// </summary>
         public void Delete_Course(string course_id)
         {
             My_Library_Data?.RemoveAll(c => c.id == course_id);
-            Shop_Data.RemoveAll(c => c.id == course_id);
+            foreach (Course_Data course in Shop_Data.Where(c => c.id == course_id))
+            {
+                course.is_purchased = "0";
+            }
+            foreach (Course_Details_Cache details in Course_Details_Cache_List.Where(c => c.Course_Details_Data?.course_detail?.id == course_id))
+            {
+                details.Course_Details_Data.course_detail.is_purchased = "0";
+            }
         }
 
         /// <summary>

@@ -358,7 +358,7 @@ namespace Api_Server
             return view;
         }
 
-        // A content record as the client sees it: no internal keys, this user's progress, live state from the clock.
+        // A content record as the client sees it: no internal keys, this user's progress (a submitted answer sheet's url), live state from the clock.
         private JObject Item_View(JToken item, JObject course)
         {
             var view = (JObject)item.DeepClone();
@@ -371,10 +371,11 @@ namespace Api_Server
             {
                 view["remaining_time"] = remaining;
             }
-            if (Answers.ContainsKey(id))
+            if (Answers.TryGetValue(id, out JObject answer))
             {
                 view["state"] = "1";
                 view["attempt"] = "1";
+                view["answers_by_student"] = answer["file_url"] ?? view["answers_by_student"];
             }
             if (!string.IsNullOrEmpty((string)view["live_status"]))
             {

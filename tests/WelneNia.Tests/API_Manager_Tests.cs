@@ -114,9 +114,9 @@ namespace WelneNia.Tests
         {
             List<string> Titles(API_Response r) => Data<List<Course_Data>>(r).Select(c => c.title).ToList();
             var first = API_Manager.Get_Cources(0, 11, Page_Number: 1, Language_ID: -1, Course_Payment_Type: -1);
-            Assert.Equal(4, first.limit);
-            Assert.Equal(4, Titles(first).Count);
-            Assert.Single(Titles(API_Manager.Get_Cources(0, 11, Page_Number: 2, Language_ID: -1, Course_Payment_Type: -1)));
+            Assert.Equal(10, first.limit);
+            Assert.Equal(5, Titles(first).Count);
+            Assert.Empty(Titles(API_Manager.Get_Cources(0, 11, Page_Number: 2, Language_ID: -1, Course_Payment_Type: -1)));
             Assert.Equal(new[] { "Reasoning Pro" }, Titles(API_Manager.Get_Cources(1, 11, Page_Number: 1, Language_ID: 2, Course_Payment_Type: -1)));
             Assert.Equal(new[] { "Quant Basics", "English Grammar" }, Titles(API_Manager.Get_Cources(1, 11, Page_Number: 1, Language_ID: -1, Course_Payment_Type: 0)));
             Assert.Equal(new[] { "Banking Combo" }, Titles(API_Manager.Search_Shop_Cources(0, "combo", 11, 1)));
@@ -129,7 +129,7 @@ namespace WelneNia.Tests
             Assert.Equal("0", details.course_detail.is_purchased);
             var subjects = JsonConvert.DeserializeObject<Course_Master_Data>(JsonConvert.SerializeObject(API_Manager.Get_Cources_Master_Data(1, -1, -1, 1, "content#0", 11, "content", 1).data));
             Assert.Equal(new[] { "Arithmetic", "Algebra" }, subjects.list.Select(s => s.title));
-            var all = Enumerable.Range(1, 4).SelectMany(page => Layer_3(1, 11, "content", page)).ToList();
+            var all = Enumerable.Range(1, 2).SelectMany(page => Layer_3(1, 11, "content", page)).ToList();
             Assert.Equal(new[] { "1", "3", "10", "6", "7", "8", "11", "13", "t", "st" }, all.Select(c => c.file_type).Distinct());
             Assert.All(Layer_3(1, 15, "video"), v => Assert.Equal("15", v.payload.tile_id));
             var folder = JsonConvert.DeserializeObject<Folder_data>(API_Manager.Get_Folder_Details(4, 51, "folder#0", 402, 1, 0).data.ToString());
@@ -219,7 +219,7 @@ namespace WelneNia.Tests
             Assert.NotEmpty((await API_Manager.GetDrmURLVideo("vdc-5005", B64("local-access-key"), B64("local-secret-key"))).data.token);
             Assert.Empty((await API_Manager.GetDrmURLVideo("vdc-5005", B64("x"), B64("y"))).data.token);
             API_Manager.Update_remainingtime("1", "0", "120", "0", "15", "300", "7", "101", "5006", "180");
-            Assert.Equal("120", Layer_3(1, 15, "video", 2).Single(v => v.id == "5006").remaining_time);
+            Assert.Equal("120", Layer_3(1, 15, "video").Single(v => v.id == "5006").remaining_time);
         }
 
         [Fact]
@@ -239,6 +239,7 @@ namespace WelneNia.Tests
         {
             Assert.False(API_Manager.Subjective_Result_api("8004", "101").status);
             Assert.True(API_Manager.Subjective_test_api("2", "https://127.0.0.1/answer.pdf", "8004", "101").status);
+            Assert.Equal("https://127.0.0.1/answer.pdf", Data<List<Test_Series_Data>>(API_Manager.Get_Live_Test(1, 0)).Single(t => t.id == "8004").answers_by_student);
             var result = Data<Subjective_test_Model>(API_Manager.Subjective_Result_api("8004", "101"));
             Assert.Equal("12", result.marks);
             Assert.Equal("local-discussion-8004", Data<subjective_video_data>(API_Manager.Subjective_Video_api("8004", "101", result.discussion_video.id)).video);

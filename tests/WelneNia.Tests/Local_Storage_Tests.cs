@@ -78,12 +78,17 @@ namespace WelneNia.Tests
         }
 
         [Fact]
-        public void Removing_A_Course_Drops_It_From_Library_And_Shop()
+        public void Removing_A_Course_Drops_It_From_Library_And_Marks_It_Not_Purchased()
         {
             var cache = Filled_Cache(Folder);
+            cache.Shop_Data[0].is_purchased = "1";
+            var details = new Course_Detail { id = "101", is_purchased = "1" };
+            cache.Course_Details_Cache_List.Add(new Course_Details_Cache { Course_ID = 101, Course_Details_Data = new Course_Details_Data { course_detail = details } });
             cache.Delete_Course("101");
             Assert.Equal(new[] { "103" }, cache.My_Library_Data.ConvertAll(c => c.id));
-            Assert.Equal(new[] { "102" }, cache.Shop_Data.ConvertAll(c => c.id));
+            Assert.Equal(new[] { "101", "102" }, cache.Shop_Data.ConvertAll(c => c.id));
+            Assert.Equal("0", cache.Shop_Data.Find(c => c.id == "101").is_purchased);
+            Assert.Equal("0", details.is_purchased);
         }
 
         [Fact]
