@@ -988,7 +988,7 @@ namespace WelneNia
                             // exception is swallowed.
                             // webView21_CoreWebView2InitializationCompleted then navigates to the
                             // same URL once it is ready.
-                            webView21.CoreWebView2.Navigate("https://www.player-host.example/window_player/?token=" + urls.data.token + "");
+                            webView21.CoreWebView2.Navigate(App.clientdetails.drmplayerurl + "?token=" + urls.data.token + "");
                         }
                         catch
                         {
@@ -1152,7 +1152,7 @@ namespace WelneNia
                                 {
                                     current = 0;
                                     webView21.CoreWebView2.Stop();
-                                    webView21.CoreWebView2.Navigate("https://www.player-host.example/window_player/?token=" + urls.data.token + "");
+                                    webView21.CoreWebView2.Navigate(App.clientdetails.drmplayerurl + "?token=" + urls.data.token + "");
                                 }
                                 SetMedia(Convert.ToDouble(current));
                                 // SetMedia stores the current time in duration. A 0 here (playback
@@ -1475,7 +1475,7 @@ namespace WelneNia
             Models.DrmData urls = await API_Manager.GetDrmURLVideo(video_file, acc, sec);
             Dispatcher.Invoke(() =>
             {
-                webView21.CoreWebView2.Navigate("https://www.player-host.example/window_player/?token=" + urls.data.token + "");
+                webView21.CoreWebView2.Navigate(App.clientdetails.drmplayerurl + "?token=" + urls.data.token + "");
             });
         }
 
@@ -2819,7 +2819,7 @@ namespace WelneNia
             WebReady = true;
             try
             {
-                webView21.CoreWebView2.Navigate("https://www.player-host.example/window_player/?token=" + urls.data.token + "");
+                webView21.CoreWebView2.Navigate(App.clientdetails.drmplayerurl + "?token=" + urls.data.token + "");
             }
             catch
             {

@@ -22,6 +22,7 @@ namespace WelneNia.Models
         public string acesskey { get; set; }
         public string secretkey { get; set; }
         public string termsandservice { get; set; }
+        public string drmplayerurl { get; set; }
         public string primary_mobileNo { get; set; }
         public string secondary_mobileNo { get; set; }
         public string contact_email { get; set; }

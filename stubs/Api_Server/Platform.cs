@@ -20,6 +20,7 @@ namespace Api_Server
         private readonly JArray Bookmarks = new JArray();
         private readonly Dictionary<string, JObject> Answers = new Dictionary<string, JObject>();
         private readonly Dictionary<string, string> Remaining_Time = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> Drm_Tokens = new Dictionary<string, string>();
         private bool Signed_In = true;
         private long Changed = Now;
         private int Next_Id = 1;
@@ -188,7 +189,9 @@ namespace Api_Server
                     {
                         return Reply(false, "Invalid DRM credentials.");
                     }
-                    return Ok(new JObject { ["token"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Arg("video_file") + ":" + Now)) });
+                    string token = Convert.ToBase64String(Encoding.UTF8.GetBytes(Arg("video_file") + ":" + Now));
+                    Drm_Tokens[token] = Arg("video_file");
+                    return Ok(new JObject { ["token"] = token });
                 case "remaining_time":
                     Remaining_Time[Arg("resource_id")] = Arg("remaining_time");
                     return Reply(true, "Remaining time saved.");
@@ -295,10 +298,20 @@ namespace Api_Server
                 {
                     ["is_firebase"] = (string)video["chat"] == "mqtt" ? "0" : "1", ["listenUrl"] = "127.0.0.1:" + Mqtt_Port, ["chat_node"] = chat_node,
                     ["setting_node"] = chat_node + "_setting", ["type"] = "1", ["emoji_type"] = "1", ["pollSocketUrl"] = "{host}/socket",
-                    ["video_status"] = (string)Item_View(video, null)["live_status"] == "2" ? "2" : "1"
+                    // Recordings (video types 1 and 7) stay open after their class ends; an ended live class ends the session.
+                    ["video_status"] = (string)Item_View(video, null)["live_status"] == "2" && (string)video["video_type"] != "1" && (string)video["video_type"] != "7" ? "2" : "1"
                 },
                 ["video"] = new JObject { ["p_chat_user"] = "", ["extra_params"] = video["extra_params"] }
             });
+        }
+
+        // The item whose vdc_id a token of drm_token was issued for; null for a token it did not issue.
+        public JObject Drm_Video(string token)
+        {
+            lock (Db)
+            {
+                return Drm_Tokens.TryGetValue(token ?? "", out string video_file) ? Db["contents"].Concat(Db["live_videos"]).FirstOrDefault(i => (string)i["vdc_id"] == video_file) as JObject : null;
+            }
         }
 
         public JObject Course(string id) => Db["courses"].FirstOrDefault(c => (string)c["id"] == id) as JObject;

@@ -1,8 +1,8 @@
 // Stand-in for the learning platform's server that the WelneNia client talks to (not the real platform).
 // Run: dotnet run --project stubs/Api_Server -- [--port 5080] [--mqtt-port 1883] [--cdn-port 5443] [--data FILE]
 //   --port       HTTP port on 127.0.0.1: REST API (POST /api/{name}), poll/doubt socket API (POST /socket/...),
-//                web pages (/web/..., /website/...), S3 (/s3/{bucket}/{key}), Firebase REST (/firebase/{path}.json),
-//                files (/static/{file}). Default 5080.
+//                web pages (/web/..., /website/...), the DRM player page (/window_player/), S3 (/s3/{bucket}/{key}),
+//                Firebase REST (/firebase/{path}.json), files (/static/{file}). Default 5080.
 //   --mqtt-port  MQTT broker port for live chat. Default 1883.
 //   --cdn-port   HTTPS port of the CloudFront stand-in, GET /{key}. Default 5443. Its self-signed certificate is
 //                made on first start and kept beside the program as cloudfront.pfx (and cloudfront.cer to trust).
@@ -11,6 +11,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Api_Server;
+using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.FileProviders;
 using Newtonsoft.Json.Linq;
 
@@ -48,7 +49,11 @@ namespace Api_Server
             app.Map_Firebase();
             platform.Put_Firebase_Polls();
             app.Map_Poll_Socket(platform);
-            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "static")), RequestPath = "/static" });
+            // static/hls: an HLS master playlist, its media playlists and their MPEG-TS segments.
+            var types = new FileExtensionContentTypeProvider();
+            types.Mappings[".m3u8"] = "application/vnd.apple.mpegurl";
+            types.Mappings[".ts"] = "video/mp2t";
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, "static")), RequestPath = "/static", ContentTypeProvider = types });
             await Mqtt_Broker.Start_Mqtt_Broker(mqtt_port);
             await app.StartAsync();
             return app;

@@ -5,6 +5,9 @@
 // The payment pages are a billing stand-in: they always show "unpaid" and sell nothing.
 // Signal to the client's test window: a submitted attempt lands on /web/LiveTest/submit, whose page posts
 // the web message "test_submitted" (window.chrome.webview.postMessage).
+// The DRM player page (/window_player/?token=, client_details.json's drmplayerurl) plays the video of a token
+// from drm_token (its Base64 '+' arriving as ' ' is put back), with the element ids, classes and script names that
+// Video_Player's ExecuteScriptAsync calls use.
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -35,6 +38,7 @@ namespace Api_Server
             {
                 app.MapGet("/" + page.Key, (HttpContext http) => Serve(http, platform, http.Request.Query["data"], page.Value));
             }
+            app.MapGet("/window_player/", (HttpContext http) => Drm_Player(http, platform.Drm_Video(((string)http.Request.Query["token"])?.Replace(' ', '+'))));
             app.MapPost("/web/LiveTest/submit", async (HttpContext http) =>
             {
                 var form = await http.Request.ReadFormAsync();
@@ -149,6 +153,32 @@ namespace Api_Server
             return (title, $"<p>{E(course["title"])}: price {E(course["course_sp"])} (MRP {E(course["mrp"])}).</p><p>Buyer: {E(d["name"])}, {E(d["email"])}, {E(d["mobile"])}</p>"
                 + "<p><b>Payment status: unpaid.</b> This is a billing stand-in: no payment is taken and nothing is purchased.</p>"
                 + "<p><button onclick=\"window.chrome.webview.postMessage('close')\">Close</button></p>");
+        }
+
+        // A plain <video> with the page's own quality menu (one source, "Auto"), skip-back button and a minimal $ (selector
+        // with :eq(n), append, click). The player also reaches the video as (my_video_1_shaka_api)[0] and through
+        // document.querySelector(my_video_1_shaka_api).
+        private static IResult Drm_Player(HttpContext http, JObject video)
+        {
+            if (video == null)
+            {
+                return Html("Player", "<p>This token was not issued by the server.</p>", 401);
+            }
+            string source = E(Server.With_Host(http, (string)(video["link"] ?? video["file_url"])));
+            return Html((string)video["title"], $"<video id=\"my_video_1_shaka_api\" src=\"{source}\" autoplay style=\"width:100%\"></video>"
+                + $"<input type=\"hidden\" class=\"hiddenQuality\" value=\"Auto\"><div class=\"vjs-control-bar\"><button class=\"skip-back\">-10 s</button>"
+                + $" <button class=\"vjs-menu-item-text\" data-src=\"{source}\">Auto</button></div><script>"
+                + "var my_video_1_shaka_api = document.getElementById('my_video_1_shaka_api');"
+                + "my_video_1_shaka_api[0] = my_video_1_shaka_api; my_video_1_shaka_api.toString = function () { return '#my_video_1_shaka_api'; };"
+                + "var player = { enterFullWindow: function () { my_video_1_shaka_api.style.cssText = 'position:fixed;left:0;top:0;width:100%;height:100%;background:#000'; } };"
+                + "function $(selector) { var eq = /:eq\\((-?\\d+)\\)$/.exec(selector);"
+                + " var list = Array.prototype.slice.call(document.querySelectorAll(eq ? selector.slice(0, eq.index) : selector));"
+                + " if (eq) { list = list.slice(+eq[1]).slice(0, 1); }"
+                + " list.append = function (html) { list.forEach(function (e) { e.insertAdjacentHTML('beforeend', html); }); return list; };"
+                + " list.click = function () { list.forEach(function (e) { e.click(); }); return list; }; return list; }"
+                + "$('.skip-back')[0].onclick = function () { my_video_1_shaka_api.currentTime -= 10; };"
+                + "$('.vjs-menu-item-text').forEach(function (item) { item.onclick = function () { var time = my_video_1_shaka_api.currentTime;"
+                + " my_video_1_shaka_api.src = item.dataset.src; my_video_1_shaka_api.currentTime = time; my_video_1_shaka_api.play(); }; });</script>");
         }
 
         private static IResult Html(string title, string body, int status = 200)

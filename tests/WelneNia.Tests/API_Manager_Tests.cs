@@ -212,14 +212,28 @@ namespace WelneNia.Tests
         }
 
         [Fact]
-        public async Task Video_Link_Drm_Token_And_Remaining_Time()
+        public async Task Video_Link_Drm_Token_Page_And_Remaining_Time()
         {
-            Assert.EndsWith("/static/sample.mp4", Data<Resource_Meta_Info>(API_Manager.Get_Resource_Meta_Info("5002", "1", "15", "video")).link);
+            string master = Data<Resource_Meta_Info>(API_Manager.Get_Resource_Meta_Info("5002", "1", "15", "video")).link;
+            var streams = M3USharp.M3UReader.Parse(await Web.GetStringAsync(master)).Streams;
+            Assert.Equal(new int?[] { 360, 720 }, streams.Select(s => s.ResolutionHeight));
+            string variant = master.Replace("master.m3u8", streams[1].Path);
+            Assert.Contains("0.ts", await Web.GetStringAsync(variant));
+            Assert.NotEmpty(await Web.GetByteArrayAsync(variant.Replace("index.m3u8", "0.ts")));
             string B64(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
-            Assert.NotEmpty((await API_Manager.GetDrmURLVideo("vdc-5005", B64("local-access-key"), B64("local-secret-key"))).data.token);
+            string token = (await API_Manager.GetDrmURLVideo("vdc-5005", B64("local-access-key"), B64("local-secret-key"))).data.token;
+            Assert.Contains("my_video_1_shaka_api", await Web.GetStringAsync(Server.Url + "/window_player/?token=" + token));
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Web.GetAsync(Server.Url + "/window_player/?token=" + B64("vdc-5005:0"))).StatusCode);
             Assert.Empty((await API_Manager.GetDrmURLVideo("vdc-5005", B64("x"), B64("y"))).data.token);
             API_Manager.Update_remainingtime("1", "0", "120", "0", "15", "300", "7", "101", "5006", "180");
             Assert.Equal("120", Layer_3(1, 15, "video", 2).Single(v => v.id == "5006").remaining_time);
+        }
+
+        [Fact]
+        public void Ended_Live_Class_Ends_The_Session_But_An_Ended_Recording_Plays()
+        {
+            Assert.Equal("1", Data<Get_Video_Data>(API_Manager.Get_Poll(7006)).live_chat.video_status);
+            Assert.Equal("2", Data<Get_Video_Data>(API_Manager.Get_Poll(7007)).live_chat.video_status);
         }
 
         [Fact]
