@@ -25,6 +25,7 @@ namespace WelneNia.Models
         public string faqs { get; set; }
         public string privacypolicy { get; set; }
         public string offlinebatch { get; set; }
+        public string drmplayerurl { get; set; }
         public string primary_mobileNo { get; set; }
         public string secondary_mobileNo { get; set; }
         public string contact_email { get; set; }
