@@ -91,14 +91,7 @@ namespace WelneNia
         public void Delete_Course(string course_id)
         {
             My_Library_Data?.RemoveAll(c => c.id == course_id);
-            foreach (Course_Data course in Shop_Data.Where(c => c.id == course_id))
-            {
-                course.is_purchased = "0";
-            }
-            foreach (Course_Details_Cache details in Course_Details_Cache_List.Where(c => c.Course_Details_Data?.course_detail?.id == course_id))
-            {
-                details.Course_Details_Data.course_detail.is_purchased = "0";
-            }
+            Mark_Purchased(course_id, "0");
         }
 
         /// <summary>
@@ -107,15 +100,21 @@ namespace WelneNia
         /// </summary>
         public void Course_Purchased(string course_id)
         {
+            Mark_Purchased(course_id, "1");
+            My_Library_Data = null;
+        }
+
+        // is_purchased of the course in the shop's list and in its cached details.
+        private void Mark_Purchased(string course_id, string is_purchased)
+        {
             foreach (Course_Data course in Shop_Data.Where(c => c.id == course_id))
             {
-                course.is_purchased = "1";
+                course.is_purchased = is_purchased;
             }
             foreach (Course_Details_Cache details in Course_Details_Cache_List.Where(c => c.Course_Details_Data?.course_detail?.id == course_id))
             {
-                details.Course_Details_Data.course_detail.is_purchased = "1";
+                details.Course_Details_Data.course_detail.is_purchased = is_purchased;
             }
-            My_Library_Data = null;
         }
     }
 }
