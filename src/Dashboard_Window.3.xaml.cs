@@ -255,6 +255,7 @@ namespace WelneNia
                 // no progress is recorded for it.
                 if (Selectedi_Video.video_type == "9")
                 {
+                    Video_Player_Error = "";
                     var p = new Web_Link_Viewer("zoom meeting", Selectedi_Video.join_url,false)
                     {
                         Topmost = true
@@ -416,6 +417,7 @@ namespace WelneNia
 
                 if (Selected_Folder.video_type == "9")
                 {
+                    Video_Player_Error = "";
                     var p = new Web_Link_Viewer("zoom meeting", Selected_Folder.join_url,false)
                     {
                         Topmost = true

@@ -1952,7 +1952,7 @@ namespace WelneNia
                  if (unlimitedVideo == false && Remaining_Time_Reported == false)
                 {
                     Remaining_Time_Reported = true;
-                    API_Manager.Update_remainingtime(Course_Id, currentmillis.ToString(), remainingtime.ToString(), videoStartTime, tile_id, videoToaltime.ToString(), "7", User_ID, Res_ID, videoPlayseconds.ToString());
+                    API_Manager.Update_remainingtime(Course_Id, currentmillis.ToString(), ((int)remainingtime).ToString(), videoStartTime, tile_id, videoToaltime.ToString(), "7", User_ID, Res_ID, videoPlayseconds.ToString());
                     Close();
                 }
                 else

@@ -39,6 +39,10 @@ namespace WelneNia
 
         private string Cache_File;
 
+        // Cache_Layer_Data.Layer_Data is declared object: the saved file names its type, so it is
+        // read back as the Course_Master_Data or List<Course_Data> it was saved as.
+        private static readonly JsonSerializerSettings Cache_File_Settings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace, TypeNameHandling = TypeNameHandling.Auto };
+
         /// <summary>
         /// Reads the cache saved in Cache_Folder, if there is one.
         /// </summary>
@@ -47,7 +51,7 @@ namespace WelneNia
             Cache_File = Path.Combine(Cache_Folder, "cache_data.json");
             if (File.Exists(Cache_File))
             {
-                JsonConvert.PopulateObject(File.ReadAllText(Cache_File), this, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
+                JsonConvert.PopulateObject(File.ReadAllText(Cache_File), this, Cache_File_Settings);
             }
         }
 
@@ -69,7 +73,7 @@ namespace WelneNia
         {
             if (Cache_File != null)
             {
-                File.WriteAllText(Cache_File, JsonConvert.SerializeObject(this));
+                File.WriteAllText(Cache_File, JsonConvert.SerializeObject(this, Cache_File_Settings));
             }
         }
 
@@ -104,14 +108,18 @@ namespace WelneNia
             My_Library_Data = null;
         }
 
-        // is_purchased of the course in the shop's list and in its cached details.
+        /// <summary>
+        /// Sets is_purchased of the course in the shop's list and in its cached details. Marking
+        /// it "0" leaves the details cached under a combo (Parent_Course_ID not 0), which the user
+        /// still owns.
+        /// </summary>
         private void Mark_Purchased(string course_id, string is_purchased)
         {
             foreach (Course_Data course in Shop_Data.Where(c => c.id == course_id))
             {
                 course.is_purchased = is_purchased;
             }
-            foreach (Course_Details_Cache details in Course_Details_Cache_List.Where(c => c.Course_Details_Data?.course_detail?.id == course_id))
+            foreach (Course_Details_Cache details in Course_Details_Cache_List.Where(c => c.Course_Details_Data?.course_detail?.id == course_id && (is_purchased != "0" || c.Parent_Course_ID == 0)))
             {
                 details.Course_Details_Data.course_detail.is_purchased = is_purchased;
             }

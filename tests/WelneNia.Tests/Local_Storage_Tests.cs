@@ -84,11 +84,14 @@ namespace WelneNia.Tests
             cache.Shop_Data[0].is_purchased = "1";
             var details = new Course_Detail { id = "101", is_purchased = "1" };
             cache.Course_Details_Cache_List.Add(new Course_Details_Cache { Course_ID = 101, Course_Details_Data = new Course_Details_Data { course_detail = details } });
+            var in_combo = new Course_Detail { id = "101", is_purchased = "1" };
+            cache.Course_Details_Cache_List.Add(new Course_Details_Cache { Course_ID = 101, Parent_Course_ID = 107, Course_Details_Data = new Course_Details_Data { course_detail = in_combo } });
             cache.Delete_Course("101");
             Assert.Equal(new[] { "103" }, cache.My_Library_Data.ConvertAll(c => c.id));
             Assert.Equal(new[] { "101", "102" }, cache.Shop_Data.ConvertAll(c => c.id));
             Assert.Equal("0", cache.Shop_Data.Find(c => c.id == "101").is_purchased);
             Assert.Equal("0", details.is_purchased);
+            Assert.Equal("1", in_combo.is_purchased);
         }
 
         [Fact]
@@ -105,10 +108,16 @@ namespace WelneNia.Tests
         [Fact]
         public void Saved_Cache_Is_Read_Back_Until_Cleared_From_Disk()
         {
-            Filled_Cache(Folder).Save_Data_To_Local();
+            var cache = Filled_Cache(Folder);
+            var topic = new Course_Master_Data { layer = "3" };
+            topic.list.Add(new Shop_Course_Content { id = "5018" });
+            cache.Cache_Layer_Data_List.Add(new Cache_Layer_Data { Course_ID = 101, Page_Number = 2, Layer_Data = topic });
+            cache.Save_Data_To_Local();
             var reread = new Cache_Management(Folder);
             Assert.Equal(2, reread.Shop_Data.Count);
             Assert.Equal(2, reread.My_Library_Data.Count);
+            var layer_data = Assert.IsType<Course_Master_Data>(reread.Cache_Layer_Data_List[1].Layer_Data);
+            Assert.Equal("5018", Assert.Single(layer_data.list).id);
 
             reread.ClearCacheData();
             Assert.Empty(new Cache_Management(Folder).Shop_Data);
