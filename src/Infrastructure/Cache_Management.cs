@@ -89,8 +89,8 @@ namespace WelneNia
         }
 
         /// <summary>
-        /// Drops the course from the library list and marks it not purchased wherever else it is
-        /// cached (the reverse of Course_Purchased), so the shop offers it again.
+        /// Drops the course from the library list and marks it not purchased in the shop and in its
+        /// own cached details (not those under a combo), so the shop offers it again.
         /// </summary>
         public void Delete_Course(string course_id)
         {
