@@ -886,7 +886,7 @@ namespace WelneNia
                 }
             }
 
-            if (Current_Shop_Resource.video_type == "7" && App.clientdetails.appid == "427" || App.clientdetails.appid == "89")
+            if (Current_Shop_Resource.video_type == "7" && (App.clientdetails.appid == "427" || App.clientdetails.appid == "89"))
             {
                 double epoch;
                 DateTime dt = DateTime.Now;

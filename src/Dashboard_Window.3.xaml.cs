@@ -126,7 +126,7 @@ namespace WelneNia
             }
 
 
-            if ((Selected_Folder.video_type == "7") && App.clientdetails.appid == "427" || App.clientdetails.appid == "89")
+            if ((Selected_Folder.video_type == "7") && (App.clientdetails.appid == "427" || App.clientdetails.appid == "89"))
             {
                 var dateTime = DateTime.Now;
                 dateTime = dateTime.ToUniversalTime();
@@ -607,7 +607,7 @@ namespace WelneNia
             // reads everything it needs from that one value.
             string enc = Crypt.Crypto.AES_ENCRYPT_FOR_PAYMENT(json_data);
 
-            string URL = "https://web.lms-portal.example/webstaging/web/liveTest/upload_answersheet_test_window?data=" + enc;
+            string URL = API_Manager.BASE_WEB_URL + "web/liveTest/upload_answersheet_test_window?data=" + enc;
 
             var Test_Window = new Create_Test_Window(URL)
             {
@@ -675,8 +675,8 @@ namespace WelneNia
 
             if (API_Response.status)
             {
-                // discussion_video may be null. When reading its id throws, video_token keeps
-                // whatever value it held before.
+                // discussion_video may be null. When reading its id throws, video_token is
+                // cleared, so no earlier test's token is used.
                 try
                 {
                     video_token = data_result.discussion_video.id;
@@ -684,7 +684,7 @@ namespace WelneNia
                 }
                 catch
                 {
-
+                    video_token = null;
                 }
 
                 var result_window = new Subjective_Result_Window(data_result);

@@ -93,7 +93,12 @@ namespace WelneNia
 
         private void PdfDownloader_RunWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
         {
-            // This message is shown on completion without checking for an error.
+            // A failed download (e.Error set) reports the failure instead of the success message.
+            if (e.Error != null)
+            {
+                MessageBox.Show("Unable to download the file.", "Information");
+                return;
+            }
             MessageBox.Show("File Saved Successfully.", "Information");
         }
 
@@ -303,7 +308,10 @@ namespace WelneNia
             {
                 NewPdfDataList = JsonConvert.DeserializeObject<List<NewPdfData>>(res.data.ToString());
             }
-            catch { }
+            catch
+            {
+                NewPdfDataList = null;
+            }
         }
 
         /// <summary>
@@ -328,6 +336,7 @@ namespace WelneNia
                 Course_FAQ_List = null;
                 Course_Overview_Data = null;
                 Batch_Course_List = null;
+                Folder_Data_List = null;
             }
             catch
             {
@@ -356,6 +365,7 @@ namespace WelneNia
 
                         Course_Master_Data = null;
                         Course_FAQ_List = null;
+                        Course_Overview_Data = null;
                         Folder_Data_List = null;
                     }
                     catch
@@ -416,6 +426,12 @@ namespace WelneNia
             {
                 var CURR = Current_Selected_Stream;
                 PDF_Downloader_And_Displayer.Close();
+                // A failed or cancelled download opens no viewer.
+                if (e.Error != null || e.Cancelled)
+                {
+                    MessageBox.Show("Unable to download the file.", "Information");
+                    return;
+                }
                 // The temp file is read before any viewer opens. For PDF links the viewer loads
                 // the link itself, and the text is used only as HTML notes.
                 var Data = File.ReadAllText(Temp_PDF_File_Path);
@@ -794,12 +810,12 @@ namespace WelneNia
                         }
                         else
                         {
-                            Add_And_Manage_Window_and_Tile(book_Displayer);
+                            Add_And_Manage_Window_and_Tile(new_window);
                         }
                     }
                     else
                     {
-                        Add_And_Manage_Folder_and_Tile(book_Displayer);
+                        Add_And_Manage_Folder_and_Tile(new_window);
                     }
 
                     Hide_Top_Filters();

@@ -507,7 +507,7 @@ namespace WelneNia
 
                 App.Cache_Management.Shop_Course_Data_Filters_List.Add(course_List);
             }
-            else if (!course_List.Is_Loading_Completed && language_id == -1 && course_payment_type == -1)
+            else if (language_id == -1 && course_payment_type == -1)
             {
                 Page_Number = course_List.Page_Number;
             }
@@ -645,8 +645,9 @@ namespace WelneNia
 
                             if (k.Count != 0)
                             {
-
-                                k.ToList().ForEach(x =>
+                                // A course this sub category already holds (fetched under another
+                                // filter or on a repeated page) is not added again.
+                                k.Where(x => !App.Cache_Management.Shop_Data.Any(y => y.id == x.id && y.sub_cat_id == Sub_Cat_ID)).ToList().ForEach(x =>
                                 {
                                     x.sub_cat_id = Sub_Cat_ID;
                                     App.Cache_Management.Shop_Data.Add(x);

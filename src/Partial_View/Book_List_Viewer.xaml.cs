@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,9 +25,10 @@ namespace WelneNia.Partial_View
             {
                 var Overlay = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CacheData\\" + item.id + ".png";
 
-                // double.Parse uses the current culture and throws on a null or non-numeric mrp or
-                // course_sp. is_purchased is passed both as the raw string and as a "1" flag.
-                var i = new Controls.Item_Box(item.title,item.is_purchased, double.Parse(item.mrp), double.Parse(item.course_sp), item.cover_image, Overlay, item.is_purchased == "1", item.validity,item.extra_json.is_new=="1");
+                // double.Parse uses the invariant culture (prices come as "499.50") and throws on a
+                // null or non-numeric mrp or course_sp. is_purchased is passed both as the raw
+                // string and as a "1" flag.
+                var i = new Controls.Item_Box(item.title,item.is_purchased, double.Parse(item.mrp, CultureInfo.InvariantCulture), double.Parse(item.course_sp, CultureInfo.InvariantCulture), item.cover_image, Overlay, item.is_purchased == "1", item.validity,item.extra_json.is_new=="1");
                 i.Margin = new Thickness(5);
                 i.Tag = item;
                 i.MouseDown += Book_Item_MouseDown;

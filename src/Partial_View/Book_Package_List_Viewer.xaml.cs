@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,12 +16,12 @@ namespace WelneNia.Partial_View
     public partial class Book_Package_List_Viewer : UserControl
     {
         /// <summary>
-        /// Adds the image-and-text placeholder over the scroller when no boxes exist. Only the
-        /// constructor calls it, so later Add_Books or Refresh_Books calls leave the placeholder as
-        /// it is.
+        /// Adds the image-and-text placeholder over the scroller when no boxes exist, and removes
+        /// an earlier one. The constructor, Add_Books and Refresh_Books call it.
         /// </summary>
         private void Check_Empty_Data_And_Show_Message()
         {
+            Message_Holder.Children.OfType<Grid>().ToList().ForEach(Message_Holder.Children.Remove);
             // check _() are there any children in item holder
             if(Item_Holder.Children.Count<=0)
             {
@@ -73,10 +74,9 @@ namespace WelneNia.Partial_View
         {
             foreach (var item in Book_List)
             {
-                // True when mrp is blank or not above zero: "" or "0" give true, "499" gives
-                // false. int.Parse throws on a fractional price such as "499.50". This flag also
-                // decides the delete button.
-                var Validity = String.IsNullOrWhiteSpace(item.mrp) ? true : (int.Parse(item.mrp) > 0 ? false : true);
+                // True when mrp is blank or not above zero: "" or "0" give true, "499" or "499.50"
+                // give false. This flag also decides the delete button.
+                var Validity = String.IsNullOrWhiteSpace(item.mrp) ? true : (double.Parse(item.mrp, CultureInfo.InvariantCulture) > 0 ? false : true);
                 var Overlay = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CacheData\\" + item.id + ".png";
                 if (App.IsLayoutHorizontal == "1")
                 {
@@ -153,12 +153,12 @@ namespace WelneNia.Partial_View
                 var Overlay = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\CacheData\\" + item.id + ".png";
 
                 // Cat_Type "1" wins over IsLayoutHorizontal, and both give the same fixed 290x400
-                // box. Prices go through int.Parse, so a fractional mrp or course_sp throws here,
-                // though Book_List_Viewer accepts it.
+                // box. Prices are parsed as invariant-culture doubles, as in Book_List_Viewer, so a
+                // fractional mrp or course_sp such as "499.50" is accepted.
                 if (App.Cat_Type == "1")
                 {
                     // The purchased flag is always false in shop boxes.
-                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, int.Parse(item.mrp), int.Parse(item.course_sp), item.desc_header_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
+                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, double.Parse(item.mrp, CultureInfo.InvariantCulture), double.Parse(item.course_sp, CultureInfo.InvariantCulture), item.desc_header_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
                     Item_box.Margin = new Thickness(5);
                     Item_box.Height = 400;
                     Item_box.Width = 290;
@@ -172,7 +172,7 @@ namespace WelneNia.Partial_View
                 }
                 else if (App.IsLayoutHorizontal == "1")
                 {
-                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, int.Parse(item.mrp), int.Parse(item.course_sp), item.desc_header_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
+                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, double.Parse(item.mrp, CultureInfo.InvariantCulture), double.Parse(item.course_sp, CultureInfo.InvariantCulture), item.desc_header_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
                     Item_box.Margin = new Thickness(5);
                     Item_box.Height = 400;
                     Item_box.Width = 290;
@@ -186,7 +186,7 @@ namespace WelneNia.Partial_View
                 }
                 else
                 {
-                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, int.Parse(item.mrp), int.Parse(item.course_sp), item.cover_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
+                    var Item_box = new Controls.Item_Box(item.title, item.is_purchased, double.Parse(item.mrp, CultureInfo.InvariantCulture), double.Parse(item.course_sp, CultureInfo.InvariantCulture), item.cover_image, Overlay, false, item.validity, item.extra_json.is_new == "1");
                     Item_box.Margin = new Thickness(5);
                     Item_box.Tag = item;
                     Item_box.MouseDown += Book_Item_MouseDown;
@@ -246,6 +246,7 @@ namespace WelneNia.Partial_View
                 book_List.Remove(book_List.Where(x => x.id == book.id).FirstOrDefault());
             }
             Add_Shop_Courses_To_Holder(book_List);
+            Check_Empty_Data_And_Show_Message();
         }
         /// <summary>
         /// Always rebuilds with shop boxes, whatever mode built the viewer.
@@ -254,6 +255,7 @@ namespace WelneNia.Partial_View
         {
             Item_Holder.Children.Clear();
             Add_Shop_Courses_To_Holder(book_List);
+            Check_Empty_Data_And_Show_Message();
         }
 
         public event EventHandler Remove_Course_From_Library;
