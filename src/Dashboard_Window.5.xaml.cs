@@ -216,9 +216,9 @@ namespace WelneNia
                         }
                     }
                     My_Library_Data = res.data as List<Course_Data>;
-                    // The cache is written only when it was empty. On a failed fetch, that
-                    // includes the empty list set just above.
-                    if (App.Cache_Management.My_Library_Data == null)
+                    // The cache is written only when it was empty and the fetch succeeded, so
+                    // after a failed fetch the next visit asks the server again.
+                    if (App.Cache_Management.My_Library_Data == null && res.status)
                     { 
                          App.Cache_Management.My_Library_Data = res.data as List<Course_Data>;
                     }  

@@ -144,11 +144,12 @@ namespace WelneNia
             {
                 Resource_List_Viewer Resource_List_Viewer = sender as Resource_List_Viewer;
                 Recent_Live_Video_Data = Resource_List_Viewer.Resource_Data as Live_Video_Data_New;
-                // start_date is Unix seconds held as a string. long.Parse throws if it is null or
-                // not numeric. The +5:30 shift changes the clock time but leaves the offset at
-                // +00:00, so ToString prints the shifted time. For example, 0 becomes 01-Jan-1970
-                // 05:30 AM.
-                var ist = DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date)).AddHours(5).AddMinutes(30);
+                // start_date is Unix seconds held as a string. long.Parse throws if it is not
+                // numeric; a missing start_date counts as 0, so a class without one is "not yet
+                // started" at status "0" and skips the start check when live. The +5:30 shift
+                // changes the clock time but leaves the offset at +00:00, so ToString prints the
+                // shifted time. For example, 0 becomes 01-Jan-1970 05:30 AM.
+                var ist = DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date ?? "0")).AddHours(5).AddMinutes(30);
                 bool isLive = Recent_Live_Video_Data.is_live == "1" ? true : false;
                 // Types "1" and "7" skip the ended check and stay openable after live_status "2".
                 if (Recent_Live_Video_Data.live_status == "2" && Recent_Live_Video_Data.video_type != "1" && Recent_Live_Video_Data.video_type != "7")
@@ -166,7 +167,7 @@ namespace WelneNia
                             // passed while status is still "0", only the short message is shown.
                             // Otherwise the scheduled time is shown, from live_on when present,
                             // else start_date.
-                            if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date)) < DateTime.Now)
+                            if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date ?? "0")) < DateTime.Now)
                             {
                                 MessageBox.Show("Live class has not yet started.", "");
                                 return;
@@ -246,7 +247,7 @@ namespace WelneNia
                 {
                     if (Recent_Live_Video_Data.live_status == "0")
                     {
-                        if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date)) < DateTime.Now)
+                        if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date ?? "0")) < DateTime.Now)
                         {
                             MessageBox.Show("Live class has not yet started.", "");
                             return;
@@ -296,7 +297,7 @@ namespace WelneNia
                 {
                     if (Recent_Live_Video_Data.live_status == "0")
                     {
-                        if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date)) < DateTime.Now)
+                        if (DateTimeOffset.FromUnixTimeSeconds(long.Parse(Recent_Live_Video_Data.start_date ?? "0")) < DateTime.Now)
                         {
                             MessageBox.Show("Live class has not yet started.", "");
                             return;
@@ -439,6 +440,7 @@ namespace WelneNia
 
             API_Response Categories_Responce = new API_Response() { status = false };
             API_Response Categories_Responce1 = new API_Response() { status = false };
+            bool Logged_Out = false;
             // These responses are used only to detect a forced logout or lost connection.
             // Load_Dashboards_Home_DoWork fetches the content again.
             Dispatcher.Invoke(new Action(() =>
@@ -451,16 +453,18 @@ namespace WelneNia
                     {
                         if (Categories_Responce1.message.ToLower().Contains("logged") || Categories_Responce.message.ToLower().Contains("logged"))
                         {
-                            MessageBox.Show(Categories_Responce1.message, "");
+                            MessageBox.Show(Categories_Responce1.message.ToLower().Contains("logged") ? Categories_Responce1.message : Categories_Responce.message, "");
                             Forced_Log_Out();
-                            // return leaves only this lambda, so the home loader below still
-                            // starts.
+                            // return leaves only this lambda; Logged_Out keeps the home loader
+                            // below from starting.
+                            Logged_Out = true;
                             return;
                         }
                     }
                     else
                     {
-                        // An offline application stays quiet about the lost connection.
+                        // An offline application stays quiet about the lost connection. The
+                        // home loader below still starts and shows the cached home, if any.
                         if (!App.Offline_Application)
                         {
                             MessageBox.Show("Internet connection is lost. Please check your internet connection and try again.", "Information");
@@ -469,6 +473,10 @@ namespace WelneNia
                     }
                 }
             }));
+            if (Logged_Out)
+            {
+                return;
+            }
 
             try
             {

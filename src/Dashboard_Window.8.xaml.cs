@@ -75,8 +75,9 @@ namespace WelneNia
 
 
                         });
-                        // The catch covers an empty tile area or a first child that is not a
-                        // Button; in that case no tile is selected.
+                        // The catch covers an empty tile area, a first child that is not a
+                        // Button, or a throwing click handler; in that case no tile is selected
+                        // and the refresh flag is cleared.
                         try
                         {
                             // Book_Refreshed is true only while the first tile's click handler
@@ -88,7 +89,7 @@ namespace WelneNia
                         }
                         catch
                         {
-
+                            Book_Refreshed = false;
                         }
                     }
                     else
