@@ -419,11 +419,12 @@ namespace WelneNia
 
         private DispatcherTimer Delay_Close_Timer = new DispatcherTimer();
         private Youtube_Video_Quality_And_Link quality_details;
+        private volatile bool Is_Window_Closed;
 
         #region Main Player Initial Data Fetch And Set
 
         /// <summary>
-        /// Polls the interface counters once a second on a pool thread, in a loop with no exit.
+        /// Polls the interface counters once a second on a pool thread, until the window closes.
         /// Each reading is the difference from the previous counter values, which start at 0, so
         /// the first reading covers all traffic since the counters began.
         /// </summary>
@@ -437,7 +438,7 @@ namespace WelneNia
 
             await Task.Run(async () =>
             {
-                while (true)
+                while (Is_Window_Closed == false)
                 {
                     IPv4InterfaceStatistics statistics = networkInterface.GetIPv4Statistics();
                     long bytesSentNow = statistics.BytesSent;
@@ -736,12 +737,18 @@ namespace WelneNia
         }
         public string currenttime;
 
+        /// <summary>
+        /// Raised on a VLC thread. The work is queued to the UI thread without waiting, and the
+        /// lock is taken there, so the VLC thread never waits for the UI thread. Updates that run
+        /// after the window has closed are skipped, because Window_Unloaded disposes the players.
+        /// </summary>
         private void MediaPlayer_PositionChanged(object sender, MediaPlayerPositionChangedEventArgs e)
         {
-            lock (Prevent_DeadLock)
+            Dispatcher.InvokeAsync(() =>
             {
-                Dispatcher.Invoke(() =>
+                lock (Prevent_DeadLock)
                 {
+                    if (Is_Window_Closed) return;
                     float _Current_Position = VideoView.MediaPlayer.Position;
                     long totalduration = VideoView.MediaPlayer.Media.Duration;
 
@@ -808,8 +815,8 @@ namespace WelneNia
                     }
 
                     #endregion SyncAudio
-                });
-            }
+                }
+            });
         }
 
         private void harvest_Video_PositionChange()
@@ -1089,8 +1096,8 @@ namespace WelneNia
 
                                 if (is_drm == "1")
                                 {
-                                    webView21.CoreWebView2.ExecuteScriptAsync("(my_video_1_shaka_api)[0].volume = 0.5");
-                                    webView21.CoreWebView2.ExecuteScriptAsync("document.querySelector(my_video_1_shaka_api).playbackRate = 1");
+                                    webView21.CoreWebView2.ExecuteScriptAsync("document.getElementById('my_video_1_shaka_api').volume = 0.5");
+                                    webView21.CoreWebView2.ExecuteScriptAsync("document.getElementById('my_video_1_shaka_api').playbackRate = 1");
                                 }
                                 else
                                 {
@@ -1742,8 +1749,8 @@ namespace WelneNia
         }
 
         /// <summary>
-        /// Disposes under the shared lock, so the position handler and the watchdog cannot touch
-        /// the player mid-dispose.
+        /// Disposes both players and their LibVLC instances under the shared lock, so the position
+        /// handler and the watchdog cannot touch a player mid-dispose.
         /// </summary>
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -1752,6 +1759,9 @@ namespace WelneNia
                 _mediaPlayer.Stop();
                 _mediaPlayer.Dispose();
                 _libVLC.Dispose();
+                _audiomediaPlayer.Stop();
+                _audiomediaPlayer.Dispose();
+                _audiolibVLC.Dispose();
             }
         }
 
@@ -1935,12 +1945,11 @@ namespace WelneNia
 
             }
             Synchroniser_and_Loader_Timer.Stop();
+            offline_timer.Stop();
             if (is_drm == "1" && Video_Validity != 0)
             {
                 webView21.CoreWebView2.Stop();
                 webView21.CoreWebView2.Navigate(NavigatingURL);
-
-                offline_timer.Stop();
             }
 
             remainingtime = (this.Video_Validity - 0);
@@ -2532,9 +2541,11 @@ namespace WelneNia
 
         /// <summary>
         /// Saves the resume file right away, because the timer writes it only about every 12 s.
+        /// Is_Window_Closed ends the speed monitor loop and skips later position updates.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            Is_Window_Closed = true;
             Close_MouseDown(null, null);
             Video_Resume_File_Updating_Timer.Stop();
             Save_Video_Resume_File();
@@ -2607,9 +2618,12 @@ namespace WelneNia
             }
         }
 
+        /// <summary>
+        /// DRM playback has no VLC player; its pause button shows while the page plays.
+        /// </summary>
         private void Play_Pause_Video()
         {
-            if (VideoView.MediaPlayer.IsPlaying)
+            if (is_drm == "1" ? _Pauses.Visibility == Visibility.Visible : VideoView.MediaPlayer.IsPlaying)
             {
                 _Pause_MouseDown(null, null);
             }
