@@ -424,7 +424,10 @@ namespace WelneNia.Controls
                                     disable_result = Poll_Data_Getter.disable_result
                                 };
 
-                                Poll_List.Insert(0, poll);
+                                lock (Poll_LOCK)
+                                {
+                                    Poll_List.Insert(0, poll);
+                                }
 
                                 if (!PollSettingTimer.IsEnabled)
                                 {
@@ -681,23 +684,23 @@ namespace WelneNia.Controls
             isForMe = Message_To_User1.Contains(message.id);
             if (public_chat || isForMe)
             {
-                addOrUpdateList(Msg_info);
                 lock (Live_LOCK)
                 {
+                    addOrUpdateList(Msg_info);
                     LiveMessageSettingTimer.Start();
-                    Increase_Chat_Unread_Count();
                 }
+                Increase_Chat_Unread_Count();
             }
             else
             {
                 if (message.platform == "0" || message.id == Properties.Settings.Default.USER_ID)
                 {
-                    addOrUpdateList(Msg_info);
                     lock (Live_LOCK)
                     {
+                        addOrUpdateList(Msg_info);
                         LiveMessageSettingTimer.Start();
-                        Increase_Chat_Unread_Count();
                     }
+                    Increase_Chat_Unread_Count();
 
                 }
             }
@@ -766,6 +769,9 @@ namespace WelneNia.Controls
             try
 
             {
+                // Called again after every send: the listeners of the last call are ended before
+                // they are replaced, so no stream is left running beside its successor.
+                chatModeSubscription?.Dispose();
                 chatModeSubscription = Client1.Child(Chat_MasterNode).Child(Chat_Node).Child("chat_mode").AsObservable<string>().Subscribe(snapshot =>
                  {
                      string scope_check = snapshot.Object;
@@ -788,6 +794,7 @@ namespace WelneNia.Controls
                      }
                  });
 
+                chatRoomStatus?.Dispose();
                 chatRoomStatus = Client1.Child(Chat_MasterNode).Child(Chat_Node).Child("roomStatus").AsObservable<string>().Subscribe(snapshot =>
                 {
                     string scope_check = snapshot.Object;
@@ -808,6 +815,7 @@ namespace WelneNia.Controls
                     }
                 });
 
+                chatindividualstatus?.Dispose();
                 chatindividualstatus = Client1.Child(Chat_MasterNode).Child(Chat_Node).Child("User").Child(App.User_ID).AsObservable<string>().Subscribe(snapshot =>
                 {
                     if (snapshot.Key == "is_chat_locked")
@@ -860,6 +868,7 @@ namespace WelneNia.Controls
                         joined_at = App.Server_Time.AddHours(-5).AddMinutes(-30).ToUnixTimeMilliseconds().ToString();
                     }
 
+                    Subscribe_Live1?.Dispose();
                     if (Is_Live_Video && (App.clientdetails.appid == "493" || App.clientdetails.appid == "540" || App.clientdetails.appid == "655"))
                     {
                         Subscribe_Live1 = Client1.Child(Chat_MasterNode).Child(Chat_Node).Child(Chat_Node_1ToM)
@@ -922,6 +931,7 @@ namespace WelneNia.Controls
                         joined_at = App.Server_Time.AddHours(-5).AddMinutes(-30).ToUnixTimeMilliseconds().ToString();
                     }
 
+                    Subscribe_Live1?.Dispose();
                     if (Is_Live_Video && (App.clientdetails.appid == "493" || App.clientdetails.appid == "540" || App.clientdetails.appid == "655"))
                     {
                         Subscribe_Live1 = Client1.Child(Chat_MasterNode).Child(Chat_Node).Child(Chat_Node_1To1 + "/" + App.User_ID)
@@ -1002,9 +1012,9 @@ namespace WelneNia.Controls
                             pin = message.Object.id == ID ? message.Object.pin : "0",
                             type = message.Object.type
                         };
-                        Message_List.Add(Msg_info);
                         lock (Live_LOCK)
                         {
+                            Message_List.Add(Msg_info);
                             LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                             LiveMessageSettingTimer.Start();
                         }
@@ -1028,9 +1038,9 @@ namespace WelneNia.Controls
                             pin = message.Object.pin,
                             type = message.Object.type
                         };
-                        Message_List.Add(Msg_info);
                         lock (Live_LOCK)
                         {
+                            Message_List.Add(Msg_info);
                             LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                             LiveMessageSettingTimer.Start();
                         }
@@ -1054,9 +1064,9 @@ namespace WelneNia.Controls
                             pin = message.Object.pin,
                             type = message.Object.type
                         };
-                        Message_List.Add(Msg_info);
                         lock (Live_LOCK)
                         {
+                            Message_List.Add(Msg_info);
                             LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                             LiveMessageSettingTimer.Start();
                         }
@@ -1080,9 +1090,9 @@ namespace WelneNia.Controls
                             pin = message.Object.pin,
                             type = message.Object.type
                         };
-                        Message_List.Add(Msg_info);
                         lock (Live_LOCK)
                         {
+                            Message_List.Add(Msg_info);
                             LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                             LiveMessageSettingTimer.Start();
                         }
@@ -1106,9 +1116,9 @@ namespace WelneNia.Controls
                             pin = message.Object.pin,
                             type = message.Object.type
                         };
-                        Message_List.Add(Msg_info);
                         lock (Live_LOCK)
                         {
+                            Message_List.Add(Msg_info);
                             LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                             LiveMessageSettingTimer.Start();
                         }
@@ -1292,7 +1302,10 @@ namespace WelneNia.Controls
 
             if (delaySeconds > 0)
             {
-                Thread.Sleep(TimeSpan.FromSeconds(delaySeconds));
+                // Shown once its delay has passed, when the poll list is drawn again; the UI thread
+                // is not held meanwhile.
+                Task.Delay(delay).ContinueWith(t => Dispatcher.BeginInvoke(new Action(() => PollSettingTimer.Start())));
+                return;
             }
             Increase_Poll_Unread_Count();
             Poll_Displayer poll_displayer = new Poll_Displayer(index, long.Parse(poll.valid_till), Attempted, poll.disable_result == "1", poll.answer == "0",poll.firebase_key,poll.video_id);
@@ -1800,9 +1813,9 @@ namespace WelneNia.Controls
                     type = message.Object.type
                 };
 
-                addOrUpdateList(Msg_info);
                 lock (Live_LOCK)
                 {
+                    addOrUpdateList(Msg_info);
                     LiveTimerJerry += LiveTimerJerry - LiveTimerTom < 2 ? 1 : 0;
                     LiveMessageSettingTimer.Start();
                 }
@@ -2129,7 +2142,10 @@ namespace WelneNia.Controls
 
                     if (Message_List != null && Message_List.Count > 0)
                     {
-                        Message_List = Message_List.OrderBy(Sorting_Message => Parse_Date_Time(Sorting_Message.date)).ToList();
+                        lock (Live_LOCK)
+                        {
+                            Message_List = Message_List.OrderBy(Sorting_Message => Parse_Date_Time(Sorting_Message.date)).ToList();
+                        }
                         int count = Message_List.Count > 50 ? 50 : Message_List.Count;
                         for (int i = 0; i < count; i++)
                         {
@@ -2986,6 +3002,7 @@ namespace WelneNia.Controls
                 catch (Exception ex)
                 {
                     MessageBox.Show(response);
+                    Poll_Btn.IsEnabled = true;
                     return;
                 }
             }
@@ -3137,7 +3154,7 @@ namespace WelneNia.Controls
                 // Create animations for movement and fading
                 DoubleAnimation moveUpAnimation = new DoubleAnimation
                 {
-                    From = startPosition.X + 260,
+                    From = startPosition.Y,
                     To = startPosition.Y - 500,
                     Duration = TimeSpan.FromSeconds(2)
                 };

@@ -145,7 +145,7 @@ namespace WelneNia.Controls
                             reply_Content = replyMess.Text == "" ? "" : replyMess.Text,
                             reply_Id = replyMess.Text == "" ? "" : rep_Id,
                             message_id = countmessage.ToString(),
-                            reply_Image = rep_Image,
+                            reply_Image = replyMess.Text == "" ? "" : rep_Image,
                             reply_Time = App.Server_Time.AddHours(-5).AddMinutes(-30).ToUnixTimeMilliseconds().ToString()
                         };
 
@@ -198,9 +198,8 @@ namespace WelneNia.Controls
             }
             catch { }
 
-            // Re-reads the user's status and subscribes again after every send. A new subscription
-            // can deliver messages already held, and Already_Added_Messages keeps them from being
-            // drawn twice.
+            // Re-reads the user's status after every send. The live subscription is made once (again
+            // after Unloaded ends it), so each message is delivered and listed once.
             Load_Subscribe_Chat();
         }
 
@@ -300,7 +299,7 @@ namespace WelneNia.Controls
                     this.joined_at = App.Server_Time.AddHours(-5).AddMinutes(-30).ToUnixTimeMilliseconds().ToString();
                 }
 
-                Subscribe_Live1 = Client1.Child(Chat_MasterNode)
+                Subscribe_Live1 ??= Client1.Child(Chat_MasterNode)
                     .Child($"{App.clientdetails.appid}_{this.Course_Id}")
                     .Child(Chat_Node_1To1)
                     .Child("chat_data").AsObservable<MessageToSend>()
@@ -364,9 +363,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         // The counter goes up by one per call only while it is less than two ahead
                         // of LiveTimerTom. Many messages in a burst therefore raise it by at most
                         // two.
@@ -401,9 +400,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
                         LiveMessageSettingTimer.Start();
                     }
@@ -432,9 +431,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
                         LiveMessageSettingTimer.Start();
                     }
@@ -463,9 +462,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
                         LiveMessageSettingTimer.Start();
                     }
@@ -494,9 +493,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
                         LiveMessageSettingTimer.Start();
                     }
@@ -524,9 +523,9 @@ namespace WelneNia.Controls
                         reply_Time = message.Object.reply_Time
                     };
 
-                    Message_List.Add(message_todisplay_in_stack_panel);
                     lock (Live_LOCK)
                     {
+                        Message_List.Add(message_todisplay_in_stack_panel);
                         LiveTimerJerry += (LiveTimerJerry - LiveTimerTom < 2) ? 1 : 0;
                         LiveMessageSettingTimer.Start();
                     }
@@ -645,7 +644,11 @@ namespace WelneNia.Controls
             // date holds the display text "MMM dd, yyyy, hh:mm tt". The first exact pattern in
             // Parse_Date_Time reads it back, so ordering is only to the minute. OrderBy is stable,
             // so messages in the same minute keep their arrival order.
-            Message_List = Message_List.OrderBy(Sorting_Message => Parse_Date_Time(Sorting_Message.date)).ToList();
+            // Under Live_LOCK, as the subscription thread adds to the list under it.
+            lock (Live_LOCK)
+            {
+                Message_List = Message_List.OrderBy(Sorting_Message => Parse_Date_Time(Sorting_Message.date)).ToList();
+            }
 
             if (Message_List.Count > 0)
             {
@@ -945,7 +948,7 @@ namespace WelneNia.Controls
             // The cache file is the last URL segment plus ".jpg" under
             // LocalApplicationData\WelneNia. Two URLs ending in the same segment share one cache
             // file.
-            get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + "WelneNia" + "\\" + image_url.Split('/').Last() + ".jpg"; }
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + "WelneNia" + "\\" + Path.GetFileName(image_url.Split('/').Last()) + ".jpg"; }
         }
         /// <summary>
         /// The download runs synchronously on the calling thread and only when the cache file is
@@ -1100,7 +1103,7 @@ namespace WelneNia.Controls
                         BucketName = bucketName,
                         Key = fileKey,
                         FilePath = selectedImagePath, // Path of the local file to upload
-                        ContentType = fileType == ".pdf" ? "application/pdf" : "image/jpeg" // Set appropriate content type for PDF or image
+                        ContentType = fileType == ".pdf" ? "application/pdf" : fileType == ".png" ? "image/png" : "image/jpeg" // Set appropriate content type for PDF or image
                     };
 
                     // Upload the file to S3
@@ -1119,13 +1122,13 @@ namespace WelneNia.Controls
                             is_active = "1",
                             name = Name, // The name of the sender
                             type = fileType == ".pdf" ? "pdf" : "image", // The type of the file (pdf or image)
-                            date = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), // Current timestamp in milliseconds
+                            date = App.Server_Time.AddHours(-5).AddMinutes(-30).ToUnixTimeMilliseconds(), // Server time in milliseconds, shifted as for a text message
                             profile_picture = Properties.Settings.Default.User_Profile, // Profile picture
                             platform = "3",
                             course_id = Course_Id, // Course ID
                             isplaying = false,
                             reply_Content = string.IsNullOrEmpty(replyMess.Text) ? "" : replyMess.Text, // Reply content from the UI
-                            reply_Id = string.IsNullOrEmpty(replyMess.Text) ? "" : ID, // Reply ID
+                            reply_Id = string.IsNullOrEmpty(replyMess.Text) ? "" : rep_Id, // Reply ID
                             message_id = (++countmessage).ToString() // Message ID: the next after countmessage, as for a text message
                         };
 
