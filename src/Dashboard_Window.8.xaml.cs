@@ -302,14 +302,14 @@ namespace WelneNia
             My_Library_Data.ForEach(x =>
             {
                 // Batch membership wins over price, so a batch course is never also free or paid.
-                // A null batch_id converts to 0. An mrp that is not a whole number makes int.Parse
-                // throw and stops the whole split. Example: batch_id "3", mrp "499" goes to batch;
-                // "0", "" goes to free; "0", "499" goes to paid.
+                // A null batch_id converts to 0. mrp is read as an invariant-culture number, so
+                // "499.50" is a price. Example: batch_id "3", mrp "499" goes to batch; "0", "" goes
+                // to free; "0", "499" goes to paid.
                 if (Convert.ToInt32(x.batch_id) > 0)
                 {
                     My_Library_Batch_Course_list.Add(x);
                 }
-                else if ((string.IsNullOrWhiteSpace(x.mrp)) || (int.Parse(x.mrp) <= 0))
+                else if ((string.IsNullOrWhiteSpace(x.mrp)) || (double.Parse(x.mrp, System.Globalization.CultureInfo.InvariantCulture) <= 0))
                 {
                     My_Library_Free_Course_List.Add(x);
                 }

@@ -1096,8 +1096,8 @@ namespace WelneNia
 
                                 if (is_drm == "1")
                                 {
-                                    webView21.CoreWebView2.ExecuteScriptAsync("document.getElementById('my_video_1_shaka_api').volume = 0.5");
-                                    webView21.CoreWebView2.ExecuteScriptAsync("document.getElementById('my_video_1_shaka_api').playbackRate = 1");
+                                    webView21.CoreWebView2.ExecuteScriptAsync("(my_video_1_shaka_api).volume = 0.5");
+                                    webView21.CoreWebView2.ExecuteScriptAsync("(my_video_1_shaka_api).playbackRate = 1");
                                 }
                                 else
                                 {

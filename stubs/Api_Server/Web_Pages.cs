@@ -156,8 +156,7 @@ namespace Api_Server
         }
 
         // A plain <video> with the page's own quality menu (one source, "Auto"), skip-back button and a minimal $ (selector
-        // with :eq(n), append, click). The player also reaches the video as (my_video_1_shaka_api)[0] and through
-        // document.querySelector(my_video_1_shaka_api).
+        // with :eq(n), append, click). The player reaches the video as my_video_1_shaka_api.
         private static IResult Drm_Player(HttpContext http, JObject video)
         {
             if (video == null)
@@ -169,7 +168,6 @@ namespace Api_Server
                 + $"<input type=\"hidden\" class=\"hiddenQuality\" value=\"Auto\"><div class=\"vjs-control-bar\"><button class=\"skip-back\">-10 s</button>"
                 + $" <button class=\"vjs-menu-item-text\" data-src=\"{source}\">Auto</button></div><script>"
                 + "var my_video_1_shaka_api = document.getElementById('my_video_1_shaka_api');"
-                + "my_video_1_shaka_api[0] = my_video_1_shaka_api; my_video_1_shaka_api.toString = function () { return '#my_video_1_shaka_api'; };"
                 + "var player = { enterFullWindow: function () { my_video_1_shaka_api.style.cssText = 'position:fixed;left:0;top:0;width:100%;height:100%;background:#000'; } };"
                 + "function $(selector) { var eq = /:eq\\((-?\\d+)\\)$/.exec(selector);"
                 + " var list = Array.prototype.slice.call(document.querySelectorAll(eq ? selector.slice(0, eq.index) : selector));"
