@@ -318,8 +318,9 @@ namespace WelneNia
         /// The response can hold one of several shapes, tried in this order: course master data,
         /// FAQ list, batch course list, overview, folder data. Each try rejects a shape by checking
         /// fields the others lack. A looser shape placed earlier would wrongly accept another
-        /// shape's data, so keep the order and the checks together. If every try fails, all fields
-        /// keep their earlier values.
+        /// shape's data, so keep the order and the checks together. If every try fails, a field
+        /// that a failed try deserialized keeps that value (an empty [] leaves the FAQ and batch
+        /// lists empty) and the others keep their earlier values.
         /// </summary>
         private void Convert_Course_Master_Sub_Data_To_Respective_Type(API_Response res)
         {

@@ -718,6 +718,10 @@ namespace WelneNia.Controls
                 Subscribe_Live2.Dispose();
                 Subscribe_Live2 = null;
             }
+            chatModeSubscription?.Dispose();
+            chatRoomStatus?.Dispose();
+            chatindividualstatus?.Dispose();
+            IsPollAdded_Listner?.Dispose();
             Update_Status(false);
         }
 
@@ -1245,43 +1249,47 @@ namespace WelneNia.Controls
         {
             firebase_database_poll_data = await Client1.Child(Chat_MasterNode).Child(Chat_Node).Child(Poll_Node).OnceAsync<Poll_Data>();
             var poll = firebase_database_poll_data.Where(Poll => Poll.Key == message.Object.firebase_id).FirstOrDefault();
-            if (poll != null)
+            // Under Poll_LOCK, as the poll list is drawn from it on the UI thread.
+            lock (Poll_LOCK)
             {
-                if (message.Object.is_active == "1")
+                if (poll != null)
                 {
-                    if (Poll_List.Any(x => x.id == poll.Object.id))
+                    if (message.Object.is_active == "1")
                     {
-                        var old_Poll = Poll_List.Where(x => x.id == poll.Object.id).FirstOrDefault();
-                        old_Poll.attempt_1 = poll.Object.attempt_1;
-                        old_Poll.attempt_2 = poll.Object.attempt_2;
-                        old_Poll.attempt_3 = poll.Object.attempt_3;
-                        old_Poll.attempt_4 = poll.Object.attempt_4;
-                        old_Poll.option_1 = poll.Object.option_1;
-                        old_Poll.option_2 = poll.Object.option_2;
-                        old_Poll.option_3 = poll.Object.option_3;
-                        old_Poll.option_4 = poll.Object.option_4;
-                        old_Poll.question = poll.Object.question;
-                        old_Poll.valid_till = poll.Object.valid_till;
-                        old_Poll.disable_result = poll.Object.disable_result;
-                        old_Poll.status = string.IsNullOrWhiteSpace(poll.Object.status) ? "1" : poll.Object.status;
+                        if (Poll_List.Any(x => x.id == poll.Object.id))
+                        {
+                            var old_Poll = Poll_List.Where(x => x.id == poll.Object.id).FirstOrDefault();
+                            old_Poll.attempt_1 = poll.Object.attempt_1;
+                            old_Poll.attempt_2 = poll.Object.attempt_2;
+                            old_Poll.attempt_3 = poll.Object.attempt_3;
+                            old_Poll.attempt_4 = poll.Object.attempt_4;
+                            old_Poll.option_1 = poll.Object.option_1;
+                            old_Poll.option_2 = poll.Object.option_2;
+                            old_Poll.option_3 = poll.Object.option_3;
+                            old_Poll.option_4 = poll.Object.option_4;
+                            old_Poll.question = poll.Object.question;
+                            old_Poll.valid_till = poll.Object.valid_till;
+                            old_Poll.disable_result = poll.Object.disable_result;
+                            old_Poll.status = string.IsNullOrWhiteSpace(poll.Object.status) ? "1" : poll.Object.status;
+                        }
+                        else
+                        {
+                            var temp = poll.Object;
+                            temp.firebase_key = message.Object.firebase_id;
+                            Poll_List.Insert(0, temp);
+                        }
                     }
                     else
                     {
-                        var temp = poll.Object;
-                        temp.firebase_key = message.Object.firebase_id;
-                        Poll_List.Insert(0, temp);
-                    }
-                }
-                else
-                {
-                    if (Poll_List.Any(x => x.id == poll.Object.id))
-                    {
-                        var old_Poll = Poll_List.Where(x => x.id == poll.Object.id).FirstOrDefault();
-                        old_Poll.status = "2";
-                    }
-                    else
-                    {
-                        Poll_List.Insert(0, poll.Object);
+                        if (Poll_List.Any(x => x.id == poll.Object.id))
+                        {
+                            var old_Poll = Poll_List.Where(x => x.id == poll.Object.id).FirstOrDefault();
+                            old_Poll.status = "2";
+                        }
+                        else
+                        {
+                            Poll_List.Insert(0, poll.Object);
+                        }
                     }
                 }
             }
@@ -3052,7 +3060,17 @@ namespace WelneNia.Controls
                 sendUpvotesData.user_id = App.User_ID;
                 sendUpvotesData.upvoted_key = appendedString;
                 var res = await SendUpvotesUpdateAsync(sendUpvotesData);
-                var response = JsonConvert.DeserializeObject<UpvotesPositiveResponseFromServer>(res);
+                UpvotesPositiveResponseFromServer response;
+                try
+                {
+                    response = JsonConvert.DeserializeObject<UpvotesPositiveResponseFromServer>(res);
+                }
+                catch
+                {
+                    // A failed request returns its error sentence, not JSON.
+                    MessageBox.Show(res);
+                    return;
+                }
                 if (response.message != null)
                 {
                     MessageBox.Show(response.message);
